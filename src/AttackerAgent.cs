@@ -119,8 +119,8 @@ public class AttackerAgent : Agent
         float range = Random.Range(initialScaleMin, initialScaleMax);
         int i = Random.Range(0, 36);
         float angle = i * 10;
-        float x = range * Mathf.Cos(angle);
-        float z = range * Mathf.Sin(angle);
+        float x = range * Mathf.Cos(angle * Mathf.Deg2Rad);
+        float z = range * Mathf.Sin(angle * Mathf.Deg2Rad);
         attacker.transform.position = new Vector3(x, 0.5f, z);
         Vector3 vectite = (new Vector3(0, 0, 0) - transform.position);
         // Rotates the heading toward the origin by 40-80 degrees, one way for the first half of

@@ -91,8 +91,8 @@ public class DefenderAgent : Agent
         float range = Random.Range(initialScaleMin, initialScaleMax);
         int i = Random.Range(0, 36);
         float angle = i * 10;
-        float x = range * Mathf.Cos(angle);
-        float z = range * Mathf.Sin(angle);
+        float x = range * Mathf.Cos(angle * Mathf.Deg2Rad);
+        float z = range * Mathf.Sin(angle * Mathf.Deg2Rad);
         defender.transform.position = new Vector3(x, 0.5f, z);
         Vector3 vectite = (new Vector3(0, 0, 0) - transform.position);
         // Turns the heading 40-80 degrees off the line to the origin, with the side chosen by

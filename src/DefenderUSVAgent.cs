@@ -121,12 +121,12 @@ public class DefenderUSVAgent : Agent
     public void initialPositionandRotation()
     {
         float initialScale = UnityEngine.Random.Range(initialScaleMin, initialScaleMax);
-        // Picks one of 36 slots; Mathf.Cos and Mathf.Sin take radians, so Angle, which runs from 0
-        // to 350, is treated as radians here.
+        // Picks one of 36 slots; Angle runs from 0 to 350 degrees and is turned into radians for
+        // Mathf.Cos and Mathf.Sin.
         int AngleSize = UnityEngine.Random.Range(0, 36);
         float Angle = AngleSize * 10f;
-        float posX = initialScale * Mathf.Cos(Angle);
-        float posZ = initialScale * Mathf.Sin(Angle);
+        float posX = initialScale * Mathf.Cos(Angle * Mathf.Deg2Rad);
+        float posZ = initialScale * Mathf.Sin(Angle * Mathf.Deg2Rad);
         defender.transform.position = new Vector3(posX, 0.5f, posZ);
         // Built from this agent's transform rather than the defender's, so it points to the origin
         // only while both share a position.

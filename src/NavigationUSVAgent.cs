@@ -86,11 +86,11 @@ public class NavigationUSVAgent : Agent
     public void initialPositionandRotation()
     {
         float initialScale = UnityEngine.Random.Range(initialScaleMin, initialScaleMax);
-        // The slot becomes 0 to 350, but Mathf.Cos and Mathf.Sin read that value as radians.
+        // The slot becomes 0 to 350 degrees, turned into radians for Mathf.Cos and Mathf.Sin.
         int AngleSize = UnityEngine.Random.Range(0, 36);
         float Angle = AngleSize * 10f;
-        float posX = initialScale * Mathf.Cos(Angle);
-        float posZ = initialScale * Mathf.Sin(Angle);
+        float posX = initialScale * Mathf.Cos(Angle * Mathf.Deg2Rad);
+        float posZ = initialScale * Mathf.Sin(Angle * Mathf.Deg2Rad);
         navigationUSV.transform.position = new Vector3(posX, 0.5f, posZ);
         // Uses this agent's transform, which is aligned with navigationUSV only in Initialize, so
         // it can differ after the boat moves.

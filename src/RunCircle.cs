@@ -26,9 +26,8 @@ public class RunCircle : MonoBehaviour
 
             if (isFarAway)
             {
-                // angle is added in radians per physics step, but the wrap is at 360, so the wrap
-                // point is not a full turn.
-                initialAngle = (initialAngle + angle) % 360f;
+                // angle is added in radians per physics step and wraps at a full turn.
+                initialAngle = (initialAngle + angle) % (2 * Mathf.PI);
                 var posX = currentDistance * Mathf.Cos(initialAngle);
                 var posZ = currentDistance * Mathf.Sin(initialAngle);
                 transform.position = new Vector3(posX, 0, posZ);
@@ -41,7 +40,7 @@ public class RunCircle : MonoBehaviour
             }
             else
             {
-                initialAngle = (initialAngle + angle) % 360f;
+                initialAngle = (initialAngle + angle) % (2 * Mathf.PI);
                 var posX = currentDistance * Mathf.Cos(initialAngle);
                 var posZ = currentDistance * Mathf.Sin(initialAngle);
                 transform.position = new Vector3(posX, 0, posZ);

@@ -158,8 +158,8 @@ public class USVExpertController : MonoBehaviour
         float initialScale = UnityEngine.Random.Range(initialScaleMin, initialScaleMax);
         int AngleSize = UnityEngine.Random.Range(0, 36);
         float Angle = AngleSize * 10f;
-        float posX = initialScale * Mathf.Cos(Angle);
-        float posZ = initialScale * Mathf.Sin(Angle);
+        float posX = initialScale * Mathf.Cos(Angle * Mathf.Deg2Rad);
+        float posZ = initialScale * Mathf.Sin(Angle * Mathf.Deg2Rad);
         transform.position = new Vector3(posX, 0.5f, posZ);
         
         Vector3 dir = Vector3.zero - transform.position;

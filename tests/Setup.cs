@@ -1,0 +1,2 @@
+// The engine's world is static, so tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]

@@ -1,0 +1,289 @@
+// Tests of the USV scenes (J3, J4, J5, J13) and of the rules they rest on.
+using System;
+using System.Linq;
+using Unity.MLAgents.Sensors;
+using UnityEngine;
+using UnityEngine.Perception.GroundTruth;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class UsvTests
+{
+    static T One<T>() where T : Object => Object.FindObjectsOfType<T>(true).Single();
+
+    [Fact]
+    public void DefenseSceneTagsBoatsEndsOnAssetHitAndOnTheTimeLimit()
+    {
+        var scene = Scene.Load("USVDefense").Run(1);
+        var env = One<USVEnvController>();
+        var d = env.defenderUSVsList[0].Agent;
+        var tags = Object.FindObjectsOfType<USVExpertController>(true).Select(e => (e.gameObject.name, e.gameObject.tag, e.GetComponent<Labeling>().labels.Single()));
+        Assert.Equal(new[] { ("Attacker", "ship_doubt", "ship_doubt"), ("Boat", "ship_danger", "ship_danger"), ("FarBoat", "ship_regular", "ship_regular") }, tags);
+        float t = 0;
+        while (env.attack_score.text == "0")
+        {
+            t = env.m_ResetTimer + 1;
+            scene.Run(1);
+        }
+        // -1 for starting on the asset, +1 for ramming the boat ahead, then the hit's time-scaled penalty.
+        Assert.Equal(-1 + 1 + (t - 300) / (t + 1), d.EpisodeRewards.Single(), 4);
+        // The defender stays on the asset: the attacker turns away until the time limit; then it rams again.
+        scene.Run(420);
+        Assert.Equal(("1", "1", "1"), (env.defender_score.text, env.attack_score.text, env.defender_num.text));
+        Assert.Equal(-1f, d.EpisodeRewards[1]);
+        Assert.Equal(40, d.GetObservations().Count);
+    }
+
+    [Fact]
+    public void DefenderSensorPaintsTheBoxesItObserves()
+    {
+        Scene.Load("USVDefense").Run(580);
+        var d = One<DefenderUSVAgent>();
+        var o = d.GetObservations();
+        var rgb = d.VisualObservations.Single();
+        var painted = Enumerable.Range(0, 84 * 84).Where(p => rgb[3 * p] + rgb[3 * p + 1] + rgb[3 * p + 2] > 0).ToList();
+        // Red (ship_danger, label 1), rows from the top, inside the box widened by the jitter (up to 1 per edge).
+        Assert.Equal(1f, o[4]);
+        Assert.Contains((int)(o[1] + o[2] / 2) * 84 + (int)(o[0] + o[3] / 2), painted);
+        Assert.All(painted, p => Assert.True(rgb[3 * p] == 1 && rgb[3 * p + 1] == 0 && rgb[3 * p + 2] == 0
+            && p % 84 >= (int)o[0] && p % 84 < o[0] + o[3] + 2 && p / 84 >= (int)o[1] && p / 84 < o[1] + o[2] + 2));
+    }
+
+    [Fact]
+    public void SearchSceneLiftsFoundThreatsAndRewardsTheQuickFinish()
+    {
+        var scene = Scene.Load("ThreatSearch");
+        var env = One<USVThreatSearchEnvController>();
+        var s = env.defenderUSVsList.Select(i => i.Agent).ToList();
+        var threat = env.attackUSVsList[0].Agent.transform;
+        while (threat.position.y < 1)
+        {
+            scene.Run(1);
+        }
+        Assert.Equal((100.5f, "1", 1f, env.m_ResetTimer.ToString()), (threat.position.y, env.search_num.text, s[0].GetCumulativeReward(), env.search_time.text));
+        float t = 0;
+        while (s[0].CompletedEpisodes == 0)
+        {
+            t = env.m_ResetTimer + 1;
+            scene.Run(1);
+        }
+        // Each searcher: its finds (+1) and other hits (-1), plus MaxEnvironmentSteps / steps.
+        Assert.Equal(1 + 360 / t, s[0].EpisodeRewards[0], 4);
+        Assert.Equal(-1 + 1 + 360 / t, s[1].EpisodeRewards[0], 4);
+        Assert.Equal((0.5f, "0", "1"), (threat.position.y, env.search_num.text, env.search_time.text));
+    }
+
+    [Fact]
+    public void NavigationStartsOnTheRingAndEndsNearTheAsset()
+    {
+        var scene = Scene.Load("Navigation");
+        var n = One<NavigationUSVAgent>();
+        var boat = n.navigationUSV.transform;
+        AssertOnRing(boat.position);
+        scene.Run(1);
+        Assert.Equal(-0.001f * 60, n.GetCumulativeReward(), 4);
+        float before = 0;
+        while (n.CompletedEpisodes == 0)
+        {
+            before = n.GetCumulativeReward();
+            scene.Run(1);
+        }
+        // The last step: -0.001 * (under 10) and +10.
+        Assert.InRange(n.EpisodeRewards[0] - before, 9.99f, 10f);
+        AssertOnRing(boat.position - n.navigationUSV.GetComponent<Rigidbody>().velocity * Time.fixedDeltaTime);
+    }
+
+    // 60 units out on one of the 36 slots, 10 degrees apart.
+    static void AssertOnRing(Vector3 p)
+    {
+        Assert.Equal(60f, new Vector2(p.x, p.z).magnitude, 3);
+        var slot = Math.Atan2(p.z, p.x) * Mathf.Rad2Deg / 10;
+        Assert.Equal(Math.Round(slot), slot, 3);
+    }
+
+    [Theory]
+    [InlineData(39, 0, "ship_danger")]
+    [InlineData(41, 204, "ship_doubt")]
+    [InlineData(41, 206, "ship_regular")]
+    public void ExpertRetagsByDistanceAndHeading(float z, float heading, string tag)
+    {
+        Host.Clear();
+        var e = UsvScenes.Expert("E", "ship", new Vector3(0, 0.5f, z), heading, 0, 10);
+        Host.Step();
+        var colour = tag == "ship_danger" ? Color.red : tag == "ship_doubt" ? (Color)new Color32(248, 100, 0, 255) : Color.green;
+        Assert.Equal((tag, tag), (e.gameObject.tag, e.GetComponent<Labeling>().labels.Single()));
+        Assert.True(e.GetComponentInChildren<Renderer>().material.color == colour);
+    }
+
+    // A defence area alone: defender boat 20 north of a small asset, agent fields set before it wakes.
+    static (USVEnvController, DefenderUSVAgent) Defense(float max)
+    {
+        Host.Clear();
+        var env = new GameObject("Env").AddComponent<USVEnvController>();
+        env.MaxEnvironmentSteps = max;
+        env.defender_score = Build.Text("defender_score");
+        env.attack_score = Build.Text("attack_score");
+        env.defender_time = Build.Text("defender_time");
+        env.defender_num = Build.Text("defender_num");
+        env.asset = Build.Thing("Asset", "asset", Vector3.zero, Vector3.one, false);
+        env.asset.AddComponent<RunCircle>();
+        var boat = Build.Boat("D", "defender", new Vector3(0, 0.5f, 20), 0);
+        boat.SetActive(false);
+        var d = Build.Agent<DefenderUSVAgent>(boat, 0, 1);
+        d.defender = boat;
+        d.envController = env;
+        d.intention_option = false;
+        boat.SetActive(true);
+        env.defenderUSVsList.Add(new USVEnvController.defenderUSVInfo { Agent = d });
+        return (env, d);
+    }
+
+    [Fact]
+    public void DefensePenaltyShrinksWithTimeAndScoreTextsCount()
+    {
+        var (env, d) = Defense(10);
+        Host.Run(4);
+        Assert.Equal("4", env.defender_time.text);
+        env.UnderAttack(null);
+        Assert.Equal((4f - 10) / (4 + 1), d.EpisodeRewards.Single(), 5);
+        Assert.Equal(("1", "0", "0"), (env.attack_score.text, env.defender_time.text, env.defender_score.text));
+        // The time limit: a defender win without penalty.
+        Host.Run(10);
+        Assert.Equal(("1", 0f), (env.defender_score.text, d.EpisodeRewards[1]));
+    }
+
+    [Theory]
+    [InlineData("ship_danger", 1, "1")]
+    [InlineData("ship_regular", -1, "0")]
+    public void ListenCollideRewardsByTag(string tag, float reward, string count)
+    {
+        var (env, d) = Defense(100);
+        d.defender.AddComponent<ListenCollide>().DefenderUSVAgent = d;
+        Build.Thing("Other", tag, new Vector3(0, 0.5f, 22), Vector3.one, false);
+        Host.Step();
+        Assert.Equal((reward, count), (d.GetCumulativeReward(), env.defender_num.text));
+    }
+
+    // A search area alone: one searcher at the origin, two threats far off.
+    static (USVThreatSearchEnvController, USVSearchAgent) Search()
+    {
+        Host.Clear();
+        var env = new GameObject("Env").AddComponent<USVThreatSearchEnvController>();
+        env.MaxEnvironmentSteps = 100;
+        env.search_time = Build.Text("search_time");
+        env.search_num = Build.Text("search_num");
+        var boat = Build.Boat("S", "defender", Vector3.zero, 0);
+        boat.SetActive(false);
+        var s = Build.Agent<USVSearchAgent>(boat, 0, 1);
+        s.defender = boat;
+        s.envController = env;
+        boat.SetActive(true);
+        boat.AddComponent<ListenThreatCollide>().DefenderUSVAgent = s;
+        env.defenderUSVsList.Add(new USVThreatSearchEnvController.defenderUSVInfo { Agent = s });
+        for (int i = 0; i < 2; i++)
+        {
+            var threat = Build.Thing("T" + i, "ship_danger", new Vector3(0, 0.5f, 50 + 10 * i), Vector3.one, false);
+            env.attackUSVsList.Add(new USVThreatSearchEnvController.attackUSVInfo { Agent = threat });
+        }
+        return (env, s);
+    }
+
+    [Theory]
+    [InlineData("ship_danger", 1, 100.5f, "1")]
+    [InlineData("ship_regular", -1, 0.5f, "0")]
+    public void ListenThreatCollideLiftsOnlyThreats(string tag, float reward, float y, string count)
+    {
+        var (env, s) = Search();
+        var other = Build.Thing("Other", tag, new Vector3(0, 0.5f, 2), Vector3.one, false);
+        Host.Step();
+        Assert.Equal((reward, y, count), (s.GetCumulativeReward(), other.transform.position.y, env.search_num.text));
+    }
+
+    [Fact]
+    public void SearchEndsWhenEveryThreatIsFound()
+    {
+        var (env, s) = Search();
+        Host.Run(3);
+        env.Search(null, null);
+        Host.Step();
+        Assert.Equal(0, s.CompletedEpisodes);
+        env.Search(null, null);
+        Host.Step();
+        Assert.Equal(100f / 5, s.EpisodeRewards.Single());
+        // The reset restores the count: one find no longer ends the episode.
+        env.Search(null, null);
+        Host.Step();
+        Assert.Equal(1, s.CompletedEpisodes);
+    }
+
+    // A 90-degree camera at the origin looking north, and a flat ship_danger object in front of it.
+    static BoundingBoxPerceptionCamera Perception(Vector3 position, Vector3 size, out GameObject target)
+    {
+        Host.Clear();
+        var cam = new GameObject("Camera").AddComponent<Camera>();
+        cam.fieldOfView = 90;
+        var p = cam.gameObject.AddComponent<BoundingBoxPerceptionCamera>();
+        p.LabelColors.Add(new LabelColor { Label = "ship_danger", Color = Color.red });
+        target = Build.Thing("Target", "ship_danger", position, size, false);
+        target.AddComponent<Labeling>().labels.Add("ship_danger");
+        return p;
+    }
+
+    [Fact]
+    public void BoxSensorFlipsClearsAndJitters()
+    {
+        // On a 20x20 image the box spans 13.5-17.5 across and 2.5-6.5 down from the top.
+        var p = Perception(new Vector3(5.5f, 5.5f, 10), new Vector3(4, 4, 0), out var target);
+        var sensor = new BoundingBoxPerceptionRenderTextureSensor(20, 20, p, 0, true, "s", SensorCompressionType.None);
+        int[] Painted()
+        {
+            var o = new float[400];
+            sensor.Update();
+            sensor.Write(new ObservationWriter(o, new[] { 20, 20, 1 }));
+            return Enumerable.Range(0, 400).Where(i => o[i] > 0).ToArray();
+        }
+        int[] Box(int x, int y, int w, int h) => Enumerable.Range(y, h).SelectMany(r => Enumerable.Range(r * 20 + x, w)).ToArray();
+        Assert.Equal(Box(13, 2, 5, 5), Painted());
+        target.transform.position = new Vector3(-5.5f, -5.5f, 10);
+        Assert.Equal(Box(2, 13, 5, 5), Painted());
+        // Jitter, on a box in the middle (8.5-12.5 both ways): each edge moves 0-3 further.
+        target.transform.position = new Vector3(0.5f, -0.5f, 10);
+        sensor.SetRandom(3);
+        UnityEngine.Random.InitState(1);
+        var jittered = Painted();
+        int left = jittered.Min() % 20, top = jittered.Min() / 20, width = jittered.Max() % 20 - left + 1, height = jittered.Max() / 20 - top + 1;
+        Assert.Equal(Box(left, top, width, height), jittered);
+        Assert.NotEqual(Box(8, 8, 5, 5), jittered);
+        Assert.True(left >= 8 && left <= 11 && top >= 8 && top <= 11 && width <= 8 && height <= 8);
+    }
+
+    [Fact]
+    public void DefenderObservationIsBoxesPaddedTo40()
+    {
+        var p = Perception(new Vector3(0, 0, 10), new Vector3(4, 2, 0), out _);
+        var g = new GameObject("Defender");
+        g.SetActive(false);
+        var d = g.AddComponent<DefenderUSVAgent>();
+        d.camera_ = p.GetComponent<Camera>();
+        d.camera_.Render();
+        var sensor = new VectorSensor();
+        d.CollectObservations(sensor);
+        var box = p.Get_boundingBoxInfos().Single().boundingBox;
+        Assert.Equal(new[] { box.x, box.y, box.height, box.width, 1 }.Concat(new float[35]), sensor.Observations);
+    }
+
+    [Fact]
+    public void CheckObstacleKeepsTheNearestTaggedBoatInRange()
+    {
+        Host.Clear();
+        var check = Build.Thing("Self", "ship", Vector3.zero, Vector3.one, false).AddComponent<checkObstacle>();
+        Build.Thing("Far", "attacker", new Vector3(0, 0, 5), Vector3.one, false);
+        var near = Build.Thing("Near", "defender", new Vector3(3, 0, 0), Vector3.one, false);
+        Build.Thing("Other", "ship_danger", new Vector3(1, 0, 0), Vector3.one, false);
+        Host.Step();
+        Assert.Equal((near, 2), (check.closestObj, check.gameObjects.Count));
+        check.safeScale = 2;
+        Host.Step();
+        Assert.Equal(((GameObject)null, 0), (check.closestObj, check.gameObjects.Count));
+    }
+}
