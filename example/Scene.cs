@@ -30,8 +30,8 @@ public class Scene
         Add("USVDefense", 630, UsvScenes.USVDefense);
         Add("ThreatSearch", 600, UsvScenes.ThreatSearch);
         Add("Navigation", 600, UsvScenes.Navigation);
-        Add("UAV", 300, UavScene.Build);
-        Add("Tools", 100, ToolsScene.Build);
+        Add("UAV", 300, UavScene.UAV);
+        Add("Tools", 100, ToolsScene.Tools);
     }
 
     static void Add(string name, int frames, Func<Scene> build)

@@ -11,17 +11,14 @@ using UnityEngine.Perception.GroundTruth;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.Rendering.Universal;
-using B = Build;
-using O = UnityEngine.Object;
+using Object = UnityEngine.Object;
 
 public static class ToolsScene
 {
     // CameraSave's Windows path is a plain file name on Linux: the run works in Images beside the binaries.
     public static readonly string Images = Path.Combine(AppContext.BaseDirectory, "Images");
 
-    static void W(string s) => Console.WriteLine(s);
-
-    public static Scene Build()
+    public static Scene Tools()
     {
         var dir = Directory.CreateDirectory(Images);
         Array.ForEach(dir.GetFileSystemInfos(), e => e.Delete());
@@ -44,7 +41,7 @@ public static class ToolsScene
         int ship = LayerMask.NameToLayer("Ship");
         GameObject Boat(string name, float x, float z, int layer = 0, string tag = "Untagged")
         {
-            var b = B.Thing(name, tag, new Vector3(x, 0, z), new Vector3(2, 1, 4), false);
+            var b = Build.Thing(name, tag, new Vector3(x, 0, z), new Vector3(2, 1, 4), false);
             b.layer = layer;
             return b;
         }
@@ -64,7 +61,7 @@ public static class ToolsScene
         var finder = runner.AddComponent<checkObstacle>();
 
         // J15: a pitched ferry under way, its follower and UI marker; a spiralling boat.
-        var ferry = B.Boat("Ferry", "Untagged", new Vector3(0, 2, -10), 45);
+        var ferry = Build.Boat("Ferry", "Untagged", new Vector3(0, 2, -10), 45);
         ferry.transform.rotation *= Quaternion.AngleAxis(-10, Vector3.right);
         ferry.GetComponent<AdvancedShipController>().input.Throttle = 0.5f;
         var follower = new GameObject("Follower").AddComponent<FollowShip>();
@@ -90,17 +87,17 @@ public static class ToolsScene
         Boat("Pier", 23, -6).transform.parent = dock.transform;
 
         // J17, J18: templates; two guarded controllers, the working one woken at frame 5.
-        var gen = new GameObject("Obstacles").AddComponent<ObstacleGenerator>();
-        gen.ObstacleCounts.Add(new ObjectCount { Go = Boat("Rock", -20, 0), Count = 3 });
-        gen.ObstacleCounts.Add(new ObjectCount { Go = Boat("Buoy", -25, 0), Count = 1 });
-        var res = new PostProcessResources();
+        var generator = new GameObject("Obstacles").AddComponent<ObstacleGenerator>();
+        generator.ObstacleCounts.Add(new ObjectCount { Go = Boat("Rock", -20, 0), Count = 3 });
+        generator.ObstacleCounts.Add(new ObjectCount { Go = Boat("Buoy", -25, 0), Count = 1 });
+        var resources = new PostProcessResources();
         new GameObject("NoResources").AddComponent<PostProcessingController>();
         var noLayer = new GameObject("NoLayer").AddComponent<PostProcessingController>();
-        noLayer.resources = res;
+        noLayer.resources = resources;
         noLayer.postProcessingLayer = "Missing";
-        var fx = new GameObject("PostFX");
-        fx.SetActive(false);
-        fx.AddComponent<PostProcessingController>().resources = res;
+        var postFX = new GameObject("PostFX");
+        postFX.SetActive(false);
+        postFX.AddComponent<PostProcessingController>().resources = resources;
 
         string nearest = "", turns = "", cur = null;
         float prev = 0, last = 0;
@@ -108,7 +105,7 @@ public static class ToolsScene
         {
             if (f == 0)
             {
-                gen.GenerateObstacles();   // the inspector button
+                generator.GenerateObstacles();   // the inspector button
             }
             if (f == 3)
             {
@@ -116,8 +113,8 @@ public static class ToolsScene
             }
             if (f == 5)
             {
-                W($"PostProcessLayers after the guarded controllers: {O.FindObjectsOfType<PostProcessLayer>(true).Length}");
-                fx.SetActive(true);
+                Console.WriteLine($"PostProcessLayers after the guarded controllers: {Object.FindObjectsOfType<PostProcessLayer>(true).Length}");
+                postFX.SetActive(true);
             }
             var n = finder.closestObj == null ? "none" : finder.closestObj.name;
             nearest += n != cur ? $" {cur = n}@{f}" : "";
@@ -128,27 +125,27 @@ public static class ToolsScene
         };
         Action report = () =>
         {
-            W($"CameraSave: number now {save.number}; in {Images}:");
+            Console.WriteLine($"CameraSave: number now {save.number}; in {Images}:");
             foreach (var e in Directory.GetFileSystemEntries(".").OrderBy(e => e))
             {
-                W($"  '{Path.GetFileName(e)}' " + (File.Exists(e) ? $"{new FileInfo(e).Length} bytes" : "(folder)"));
+                Console.WriteLine($"  '{Path.GetFileName(e)}' " + (File.Exists(e) ? $"{new FileInfo(e).Length} bytes" : "(folder)"));
             }
-            W($"CheckCollider: {checker.cols.Length} Ship colliders near, nearest {checker.closestObj.name}");
-            W($"RunLine: runner at {runner.transform.position}; checkObstacle nearest:{nearest}");
-            W($"FollowShip: ferry {ferry.transform.position} {ferry.transform.forward}, follower {follower.transform.position} {follower.transform.forward}");
-            W($"FollowUSV: marker {marker.transform.position}, ferry on screen {main.WorldToScreenPoint(ferry.transform.position)}");
-            W($"RunCircle turns (radius@frame):{turns}");
-            var gz = Host.DrawGizmos();
+            Console.WriteLine($"CheckCollider: {checker.cols.Length} Ship colliders near, nearest {checker.closestObj.name}");
+            Console.WriteLine($"RunLine: runner at {runner.transform.position}; checkObstacle nearest:{nearest}");
+            Console.WriteLine($"FollowShip: ferry {ferry.transform.position} {ferry.transform.forward}, follower {follower.transform.position} {follower.transform.forward}");
+            Console.WriteLine($"FollowUSV: marker {marker.transform.position}, ferry on screen {main.WorldToScreenPoint(ferry.transform.position)}");
+            Console.WriteLine($"RunCircle turns (radius@frame):{turns}");
+            var drawn = Host.DrawGizmos();
             Utils.DrawCircleArea(3);
             Utils.DrawCircleArea(new Vector3(0, 0, -10), 2, Color.yellow);
-            var lines = gz.Where(d => d.Kind == "Line").ToList();
-            W($"Gizmos: {lines.Count(d => d.Color == Color.green)} circle lines, {lines.Count(d => d.Color == Color.red)} spawn-box lines (y {lines.Last().From.y}), {gz.Count(d => d.Kind == "Sphere")} spheres");
-            W($"ObstacleGenerator: {string.Join(", ", gen.Obstacles.Select(o => o.name + (o.transform.parent == gen.transform ? " (child)" : "")))}");
-            foreach (var cam in O.FindObjectsOfType<Camera>(true))
+            var lines = drawn.Where(d => d.Kind == "Line").ToList();
+            Console.WriteLine($"Gizmos: {lines.Count(d => d.Color == Color.green)} circle lines, {lines.Count(d => d.Color == Color.red)} spawn-box lines (y {lines.Last().From.y}), {drawn.Count(d => d.Kind == "Sphere")} spheres");
+            Console.WriteLine($"ObstacleGenerator: {string.Join(", ", generator.Obstacles.Select(o => o.name + (o.transform.parent == generator.transform ? " (child)" : "")))}");
+            foreach (var cam in Object.FindObjectsOfType<Camera>(true))
             {
                 var g = cam.gameObject;
-                var pp = O.FindObjectsOfType<PostProcessLayer>(true).Where(p => p.gameObject == g).ToList();
-                W($"{g.name} active {g.activeSelf}: layer {g.layer}, {pp.Count} PostProcessLayer {pp[0].antialiasingMode}, resources {pp[0].resources == res}");
+                var layers = Object.FindObjectsOfType<PostProcessLayer>(true).Where(p => p.gameObject == g).ToList();
+                Console.WriteLine($"{g.name} active {g.activeSelf}: layer {g.layer}, {layers.Count} PostProcessLayer {layers[0].antialiasingMode}, resources {layers[0].resources == resources}");
             }
             // The renderer's part: build, execute with this frame's camera, clean up.
             var rt = new RenderTexture(64, 64, 0);
@@ -159,13 +156,13 @@ public static class ToolsScene
                 p.Execute(new ScriptableRenderContext(), ref data);
                 ((dynamic)p).Cleanup();
                 var inner = p.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Select(x => x.GetValue(p)).OfType<GroundTruthCrossPipelinePass>().First();
-                W($"{p.GetType().Name}: target set {p.colorAttachment == rt}, calls [{string.Join(", ", inner.calls)}] on {inner.executedCamera.gameObject.name}");
+                Console.WriteLine($"{p.GetType().Name}: target set {p.colorAttachment == rt}, calls [{string.Join(", ", inner.calls)}] on {inner.executedCamera.gameObject.name}");
             }
             var b = Utils.GetBounds(dock);
-            W($"Utils: GetBounds(Dock) centre {b.center} size {b.size}; XZ distance {Utils.V3ToXZV2Distance(new Vector3(0, 5, 0), new Vector3(3, -2, 4))}");
+            Console.WriteLine($"Utils: GetBounds(Dock) centre {b.center} size {b.size}; XZ distance {Utils.V3ToXZV2Distance(new Vector3(0, 5, 0), new Vector3(3, -2, 4))}");
             float[] arr = { 1, 3, 5, 7 };
-            W($"BinarySearch {{1,3,5,7}}: {string.Join(" ", new float[] { 5, 7, 4, 0, 9 }.Select(k => $"{k}->{Utils.BinarySearch(arr, 0, 3, k)}"))}");
-            W($"Spawn points: {string.Join(" ", Enumerable.Range(0, 3).Select(_ => spawn.GenerateRandomPosition()))}");
+            Console.WriteLine($"BinarySearch {{1,3,5,7}}: {string.Join(" ", new float[] { 5, 7, 4, 0, 9 }.Select(k => $"{k}->{Utils.BinarySearch(arr, 0, 3, k)}"))}");
+            Console.WriteLine($"Spawn points: {string.Join(" ", Enumerable.Range(0, 3).Select(_ => spawn.GenerateRandomPosition()))}");
         };
         return new Scene { OnFrame = onFrame, Report = report };
     }

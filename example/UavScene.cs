@@ -9,19 +9,16 @@ using UAV;
 using Unity.MLAgents;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using B = Build;
-using O = UnityEngine.Object;
+using Object = UnityEngine.Object;
 
 public static class UavScene
 {
-    static void W(string s) => Console.WriteLine(s);
-
-    public static Scene Build()
+    public static Scene UAV()
     {
         UnityEngine.Random.InitState(3);
-        var prm = Academy.Instance.EnvironmentParameters;
-        prm.Set("env_copys", 3);        // the trainer asks for three areas
-        prm.Set("success_reward", 5);   // read at each episode start
+        var parameters = Academy.Instance.EnvironmentParameters;
+        parameters.Set("env_copys", 3);        // the trainer asks for three areas
+        parameters.Set("success_reward", 5);   // read at each episode start
         InitializeSettings.PostAwake += OnPostAwake;
         var settings = new GameObject("Settings").AddComponent<InitializeSettings>();
         settings.gameObject.AddComponent<AdjustTrainingTimescale>();
@@ -29,7 +26,7 @@ public static class UavScene
         settings.TrainingArea = area;
         GameObject Part(string name, string tag, Vector3 at, Vector3 size, bool trigger)
         {
-            var g = B.Thing(name, tag, at, size, trigger);
+            var g = Build.Thing(name, tag, at, size, trigger);
             g.transform.parent = area.transform;
             return g;
         }
@@ -53,17 +50,17 @@ public static class UavScene
         spawn.SpawnSize = new Vector3(8, 3, 8);
         var fix = new GameObject("FixRotation");
         fix.transform.parent = drone.transform;
-        var agent = B.Agent<UAVAgent>(drone, 4, 0);
+        var agent = Build.Agent<UAVAgent>(drone, 4, 0);
         agent.FixRotation = fix.transform;
         agent.WallSpawnArea = walls;
         agent.Target = target;
 
         // J7: a drone driven by a host policy (its Heuristic writes nothing).
-        var def = B.Thing("Defender", "Untagged", new Vector3(0, 5, -60), Vector3.one, false);
-        var defRb = def.AddComponent<Rigidbody>();
-        var feeds = def.AddComponent<DroneMovement>();
-        var d = B.Agent<UAVDefenderAgent>(def, 4, 0);
-        d.Policy = a => { var c = a.ContinuousActions; c[0] = 0.5f; c[1] = 1; c[2] = 0.25f; c[3] = -0.5f; };
+        var defender = Build.Thing("Defender", "Untagged", new Vector3(0, 5, -60), Vector3.one, false);
+        var defenderBody = defender.AddComponent<Rigidbody>();
+        var feeds = defender.AddComponent<DroneMovement>();
+        var defenderAgent = Build.Agent<UAVDefenderAgent>(defender, 4, 0);
+        defenderAgent.Policy = a => { var c = a.ContinuousActions; c[0] = 0.5f; c[1] = 1; c[2] = 0.25f; c[3] = -0.5f; };
 
         var camera = new GameObject("MainCamera");
         camera.transform.position = new Vector3(0, 8, -15);
@@ -83,7 +80,7 @@ public static class UavScene
             ends += phase > seen ? touch + " " : "";
             seen = phase;
             var box = drone.GetComponent<Collider>().bounds;
-            touch = string.Join("+", O.FindObjectsOfType<Collider>(false).Where(c => c.gameObject != drone && c.bounds.Intersects(box)).Select(c => c.gameObject.tag));
+            touch = string.Join("+", Object.FindObjectsOfType<Collider>(false).Where(c => c.gameObject != drone && c.bounds.Intersects(box)).Select(c => c.gameObject.tag));
             var goal = phase == 1 ? p + new Vector3((p.x > target.transform.position.x ? 30 : -30), 0, 0)
                 : phase == 2 ? pillar.transform.position : target.transform.position;
             var l = drone.transform.InverseTransformDirection(goal - p);
@@ -103,12 +100,12 @@ public static class UavScene
             }
             if (f == 0)
             {
-                prm.Set("failure_reward", -2);  // the trainer changes it during the run
+                parameters.Set("failure_reward", -2);  // the trainer changes it during the run
             }
             if (f == 100)
             {
                 reset = $"{InitializeSettings.ForceReset}, set";
-                prm.Set("force_reset", 1);
+                parameters.Set("force_reset", 1);
             }
             if (f == 100 || f == 101)
             {
@@ -117,9 +114,9 @@ public static class UavScene
             if (f == 150)
             {
                 // The trainer's max-step interrupt; a new episode zeroes the momentum.
-                var v = defRb.velocity;
-                d.EpisodeInterrupted();
-                W($"Defender episode start: velocity {v} -> {defRb.velocity}");
+                var v = defenderBody.velocity;
+                defenderAgent.EpisodeInterrupted();
+                Console.WriteLine($"Defender episode start: velocity {v} -> {defenderBody.velocity}");
             }
             if (f >= 200 && f < 210)
             {
@@ -137,21 +134,21 @@ public static class UavScene
         };
         Action report = () =>
         {
-            W($"Drone rewards success {agent.SuccessReward}, failure {agent.FailureReward}; episodes ended touching: {ends}");
-            W($"Drone at {drone.transform.position}, target at {target.transform.position}, observations {string.Join(" ", agent.GetObservations().Select(o => o.ToString("0.##")))}");
+            Console.WriteLine($"Drone rewards success {agent.SuccessReward}, failure {agent.FailureReward}; episodes ended touching: {ends}");
+            Console.WriteLine($"Drone at {drone.transform.position}, target at {target.transform.position}, observations {string.Join(" ", agent.GetObservations().Select(o => o.ToString("0.##")))}");
             var layer0 = LayerMask.NameToLayer("TrainingArea0");
-            foreach (var a in O.FindObjectsOfType<Transform>(true).Where(t => t.gameObject.name.StartsWith("TrainingArea")))
+            foreach (var a in Object.FindObjectsOfType<Transform>(true).Where(t => t.gameObject.name.StartsWith("TrainingArea")))
             {
-                W($"{a.gameObject.name} at {a.position}, layer TrainingArea{a.gameObject.layer - layer0}; {B.Show(a.GetComponentInChildren<UAVAgent>())}");
+                Console.WriteLine($"{a.gameObject.name} at {a.position}, layer TrainingArea{a.gameObject.layer - layer0}; {Build.Show(a.GetComponentInChildren<UAVAgent>())}");
             }
-            W($"ForceReset before, at the set, after the next step: {reset}");
+            Console.WriteLine($"ForceReset before, at the set, after the next step: {reset}");
             var g = Host.DrawGizmos();
-            W($"Gizmos: {g.Count(x => x.Kind == "Line")} lines, wire cubes at {string.Join(" ", g.Where(x => x.Kind == "WireCube").Select(x => x.From))}");
+            Console.WriteLine($"Gizmos: {g.Count(x => x.Kind == "Line")} lines, wire cubes at {string.Join(" ", g.Where(x => x.Kind == "WireCube").Select(x => x.From))}");
             var fs = typeof(DroneMovement).GetFields().Where(x => x.Name.StartsWith("custom")).Select(x => $"{x.Name.Substring(11)} {x.GetValue(feeds)}");
-            W($"Defender feeds {string.Join(", ", fs)}; velocity {defRb.velocity}");
+            Console.WriteLine($"Defender feeds {string.Join(", ", fs)}; velocity {defenderBody.velocity}");
             var c = camera.transform.position - drone.transform.position;
-            W($"Camera: Distance {orbit.Distance}, Height {orbit.Height}, offset from drone {c}");
-            W($"Timescale after keys:{scales}");
+            Console.WriteLine($"Camera: Distance {orbit.Distance}, Height {orbit.Height}, offset from drone {c}");
+            Console.WriteLine($"Timescale after keys:{scales}");
         };
         return new Scene { OnFrame = onFrame, Report = report };
     }
@@ -160,6 +157,6 @@ public static class UavScene
     static void OnPostAwake()
     {
         InitializeSettings.PostAwake -= OnPostAwake;
-        W($"PostAwake: {O.FindObjectsOfType<UAVAgent>(true).Length} drone agents");
+        Console.WriteLine($"PostAwake: {Object.FindObjectsOfType<UAVAgent>(true).Length} drone agents");
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using NWH.DWP2.ShipController;
 using Unity.MLAgents;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -23,14 +22,6 @@ public class GuardingTests
     static Vector3 Pos(string name) => Get<Agent>(name).transform.position;
 
     static float[] Rewards(params string[] names) => names.Select(n => (float)Math.Round(Get<Agent>(n).EpisodeRewards.Single(), 3)).ToArray();
-
-    // A fresh world built as a scene file loads (fields set before Awake and Initialize).
-    static void World(Action build)
-    {
-        Host.Clear();
-        SceneManager.AddScene("GuardingRule", build);
-        SceneManager.LoadScene("GuardingRule");
-    }
 
     static GameObject Asset(bool trigger = false) => Build.Thing("Asset", "asset", Vector3.zero, new Vector3(4, 2, 4), trigger);
 
@@ -118,7 +109,7 @@ public class GuardingTests
     public void AttackerIsRetaggedByDistanceAndHeading(string kind, float distance, float offAsset, string tag)
     {
         Agent agent = null;
-        World(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, distance), 180 + offAsset, false, true));
+        Scene.Setup(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, distance), 180 + offAsset, false, true));
         Host.Step();
         Assert.Equal(tag + " " + (tag == "ship_doubt" ? Orange : tag == "ship_regular" ? Color.green : Color.red), Look(agent));
     }
@@ -132,7 +123,7 @@ public class GuardingTests
     public void DiscreteActionTable(string kind, float[] throttle, float[] steering)
     {
         Agent agent = null;
-        World(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, 50), 0, false));
+        Scene.Setup(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, 50), 0, false));
         foreach (var index in new[] { 1, 2, 3, 4, 0, 5, 6 })
         {
             agent.Policy = b =>
@@ -155,7 +146,7 @@ public class GuardingTests
     public void ContinuousThrottleMapping(string kind)
     {
         Agent agent = null;
-        World(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, 50), 0, true));
+        Scene.Setup(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, 50), 0, true));
         foreach (var (a, s, throttle, steering) in new[] { (-1f, -2f, 0f, -1f), (0f, 0.5f, 0.5f, 0.5f), (1f, 2f, 1f, 1f) })
         {
             Input.SetAxis("Vertical", a);
@@ -181,7 +172,7 @@ public class GuardingTests
     {
         Agent agent = null;
         var at = new Vector3(0, 0, 50);
-        World(() =>
+        Scene.Setup(() =>
         {
             agent = Boat(kind, null, "B", tag, Vector3.zero, 0, false);
             Build.Thing("Other", otherTag, at, Vector3.one, false);
@@ -201,7 +192,7 @@ public class GuardingTests
     public void UnderAttackRewards(bool trigger, string tag, float paid)
     {
         var agents = new List<Agent>();
-        World(() =>
+        Scene.Setup(() =>
         {
             var asset = Asset(trigger);
             var env = new GameObject("Env").AddComponent<AssetGuardingEnvController>();
@@ -231,7 +222,7 @@ public class GuardingTests
         PrireLiaDefenderAgent d = null;
         PrireLiaAttackerAgent a = null;
         var start = new Vector3(0, 0, 50);
-        World(() =>
+        Scene.Setup(() =>
         {
             var asset = Asset(trigger);
             var env = new GameObject("Env").AddComponent<PrireLiaEnvController>();

@@ -10,11 +10,11 @@ using UnityEngine.Rendering;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.Rendering.Universal;
 using Xunit;
-using O = UnityEngine.Object;
+using Object = UnityEngine.Object;
 
 public class ToolsTests
 {
-    static T Find<T>(string name) where T : Component => O.FindObjectsOfType<T>(true).First(c => c.gameObject.name == name);
+    static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>(true).First(c => c.gameObject.name == name);
 
     [Fact]
     public void CameraSaveWritesOneJpegPerCameraEachCapture()
@@ -22,7 +22,7 @@ public class ToolsTests
         Scene.Load("Tools").Run(100);
         // The Windows path is one file name in the working directory, beside an empty folder of that name.
         var files = Directory.GetFiles(ToolsScene.Images).Select(Path.GetFileName).OrderBy(f => f).ToArray();
-        Assert.Equal(new[] { "0 -0", "0 -1", "1 -0", "1 -1" }.Select(n => @"C:\Users\galletor\Desktop\mlagents\Multi-USVEnvs-release_17\Assets\Environments\USVs\Images\tools\" + n + ".jpg"), files);
+        Assert.Equal(new[] { "0 -0", "0 -1", "1 -0", "1 -1" }.Select(n => @"\Images\tools\" + n + ".jpg"), files.Select(f => f.Substring(f.LastIndexOf(@"\Images\"))));
         var jpg = File.ReadAllBytes(Path.Combine(ToolsScene.Images, files[0]));
         int sof = Enumerable.Range(0, jpg.Length - 9).First(i => jpg[i] == 0xFF && jpg[i + 1] == 0xC0);
         Assert.Equal((0xFF, 0xD8, 1024, 1024), (jpg[0], jpg[1], jpg[sof + 5] << 8 | jpg[sof + 6], jpg[sof + 7] << 8 | jpg[sof + 8]));
@@ -81,7 +81,7 @@ public class ToolsTests
     public void GeneratorAddsTemplateAndClonesAsChildren()
     {
         var scene = Scene.Load("Tools");
-        var gen = O.FindObjectsOfType<ObstacleGenerator>(true)[0];
+        var gen = Object.FindObjectsOfType<ObstacleGenerator>(true)[0];
         scene.Run(1);
         Assert.Equal(new[] { "Rock", "Rock(Clone)", "Rock(Clone)", "Buoy" }, gen.Obstacles.Select(o => o.name));
         Assert.Equal(new[] { false, true, true, false }, gen.Obstacles.Select(o => o.transform.parent == gen.transform));
@@ -91,11 +91,11 @@ public class ToolsTests
     public void EveryCameraGetsOnePostProcessLayer()
     {
         Scene.Load("Tools").Run(10);
-        var cams = O.FindObjectsOfType<Camera>(true);
+        var cams = Object.FindObjectsOfType<Camera>(true);
         Assert.Equal(4, cams.Length);
         foreach (var cam in cams)
         {
-            var layer = Assert.Single(O.FindObjectsOfType<PostProcessLayer>(true), p => p.gameObject == cam.gameObject);
+            var layer = Assert.Single(Object.FindObjectsOfType<PostProcessLayer>(true), p => p.gameObject == cam.gameObject);
             Assert.Equal(LayerMask.NameToLayer("PostProcessing"), cam.gameObject.layer);
             Assert.NotNull(layer.resources);
         }
@@ -130,7 +130,7 @@ public class ToolsTests
         var b = Utils.GetBounds(Find<Transform>("Dock").gameObject);
         Assert.Equal((new Vector3(21.5f, 0, -8), new Vector3(5, 1, 8)), (b.center, b.size));
         Assert.Equal(5f, Utils.V3ToXZV2Distance(new Vector3(0, 5, 0), new Vector3(3, -2, 4)));
-        var spawn = O.FindObjectsOfType<SpawnArea>(true)[0];
+        var spawn = Object.FindObjectsOfType<SpawnArea>(true)[0];
         Assert.All(Enumerable.Range(0, 50).Select(_ => spawn.GenerateRandomPosition() - spawn.SpawnCenter),
             p => Assert.True(Mathf.Abs(p.x) <= 5 && p.y == 0 && Mathf.Abs(p.z) <= 5));
     }

@@ -9,11 +9,11 @@ using Unity.MLAgents;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
-using O = UnityEngine.Object;
+using Object = UnityEngine.Object;
 
 public class UavTests
 {
-    static UAVAgent Pilot() => O.FindObjectsOfType<InitializeSettings>(true)[0].TrainingArea.GetComponentInChildren<UAVAgent>();
+    static UAVAgent Pilot() => Object.FindObjectsOfType<InitializeSettings>(true)[0].TrainingArea.GetComponentInChildren<UAVAgent>();
 
     [Fact]
     public void DroneReachesTargetThenFailsOnWallAndPillar()
@@ -31,7 +31,7 @@ public class UavTests
     public void DefenderActionsReachFeedsAndEpisodeStartZeroesMomentum()
     {
         var scene = Scene.Load("UAV");
-        var agent = O.FindObjectsOfType<UAVDefenderAgent>(true)[0];
+        var agent = Object.FindObjectsOfType<UAVDefenderAgent>(true)[0];
         var feeds = agent.GetComponent<DroneMovement>();
         scene.Run(5);
         Assert.Equal(new[] { -0.5f, 0.5f, 1f, -1f, -0.25f, 0.25f, -0.5f, 0.5f }, new[] { feeds.customFeed_leftward, feeds.customFeed_rightward,
@@ -46,12 +46,12 @@ public class UavTests
     public void SettingsCopyAreasAndFlagForceResetForOneStep()
     {
         int fired = 0;
-        Action count = () => fired += O.FindObjectsOfType<UAVAgent>(true).Length;
+        Action count = () => fired += Object.FindObjectsOfType<UAVAgent>(true).Length;
         InitializeSettings.PostAwake += count;
         var scene = Scene.Load("UAV");
         InitializeSettings.PostAwake -= count;
         Assert.Equal(3, fired);
-        var areas = O.FindObjectsOfType<Transform>(true).Where(t => t.gameObject.name.StartsWith("TrainingArea")).ToList();
+        var areas = Object.FindObjectsOfType<Transform>(true).Where(t => t.gameObject.name.StartsWith("TrainingArea")).ToList();
         Assert.Equal(new[] { "(0.00, 0.00, 0.00)", "(0.00, 0.00, 35.00)", "(35.00, 0.00, 35.00)" }, areas.Select(t => t.position.ToString()));
         Assert.Equal(new[] { 10, 11, 12 }, areas.Select(t => t.gameObject.layer));
         Assert.Equal(3, Host.DrawGizmos().Count(g => g.Kind == "WireCube"));
@@ -65,7 +65,7 @@ public class UavTests
     public void CameraFollowsOrbitsRaisesAndZooms()
     {
         var scene = Scene.Load("UAV");
-        var cam = O.FindObjectsOfType<SmoothCamera>(true)[0];
+        var cam = Object.FindObjectsOfType<SmoothCamera>(true)[0];
         scene.Run(60);
         // The drone stops, and the camera settles where nine deltas of 40 (36 degrees), the height clamp and the zoom put it.
         var t = cam.Target;
@@ -111,7 +111,7 @@ public class UavTests
         holder.SetActive(true);
         // Ring 1 clockwise from (0,1), then ring 2 from (-1,2); a cell is size 20 + gap 10.
         var cells = new[] { (0, 1), (1, 1), (1, 0), (1, -1), (0, -1), (-1, -1), (-1, 0), (-1, 1), (-1, 2) };
-        var copies = O.FindObjectsOfType<Transform>(true).Where(t => t.gameObject.name == "Area(Clone)");
+        var copies = Object.FindObjectsOfType<Transform>(true).Where(t => t.gameObject.name == "Area(Clone)");
         Assert.Equal(cells.Select(c => new Vector3(c.Item1 * 30, 0, c.Item2 * 30).ToString()), copies.Select(t => t.position.ToString()));
         Assert.Equal(Enumerable.Range(11, 9), copies.Select(t => t.gameObject.layer));
     }

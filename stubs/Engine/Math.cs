@@ -74,7 +74,7 @@ namespace UnityEngine
             {
                 axis = Cross(a, Mathf.Abs(a.x) < 0.9f * ma ? right : up); // opposite: any axis normal to a
             }
-            return Quaternion.AngleAxis(Angle(a, b) * t, axis) * (a / ma) * Mathf.Lerp(ma, mb, t);
+            return Quaternion.AngleAxis(Angle(a, b) * t, axis) * (a / ma) * (ma + (mb - ma) * t);
         }
 
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
@@ -213,31 +213,6 @@ namespace UnityEngine
                 (m20 * p.x + m21 * p.y + m22 * p.z + m23) * w);
         }
 
-        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-            m00 * v.x + m01 * v.y + m02 * v.z,
-            m10 * v.x + m11 * v.y + m12 * v.z,
-            m20 * v.x + m21 * v.y + m22 * v.z);
-
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-        {
-            var v = new float[16];
-            for (int i = 0; i < 64; i++)
-            {
-                v[i / 4] += a.Get(i / 16 * 4 + i % 4) * b.Get(i % 4 * 4 + i / 4 % 4); // row i/16, column i/4%4, term i%4
-            }
-            return new Matrix4x4
-            {
-                m00 = v[0], m01 = v[1], m02 = v[2], m03 = v[3], m10 = v[4], m11 = v[5], m12 = v[6], m13 = v[7],
-                m20 = v[8], m21 = v[9], m22 = v[10], m23 = v[11], m30 = v[12], m31 = v[13], m32 = v[14], m33 = v[15],
-            };
-        }
-
-        // Row-major element i = row * 4 + column.
-        private float Get(int i) => i switch
-        {
-            0 => m00, 1 => m01, 2 => m02, 3 => m03, 4 => m10, 5 => m11, 6 => m12, 7 => m13,
-            8 => m20, 9 => m21, 10 => m22, 11 => m23, 12 => m30, 13 => m31, 14 => m32, _ => m33,
-        };
     }
 
     public static class Mathf
@@ -245,23 +220,18 @@ namespace UnityEngine
         public const float PI = (float)System.Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
 
         public static float Sin(float f) => (float)System.Math.Sin(f);
         public static float Cos(float f) => (float)System.Math.Cos(f);
         public static float Sqrt(float f) => (float)System.Math.Sqrt(f);
         public static float Abs(float f) => System.Math.Abs(f);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Min(float a, float b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static int FloorToInt(float f) => (int)System.Math.Floor(f);
         // Halves go to the even integer, as the engine does.
-        public static int RoundToInt(float f) => (int)System.Math.Round(f);
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
 
         public static float Min(params float[] values) => values.Length == 0 ? 0f : System.Linq.Enumerable.Min(values); // 0 when empty
     }

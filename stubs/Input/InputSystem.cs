@@ -22,17 +22,15 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        public string name { get; }
-        public InputActionType type { get; }
-        // Host-side: the one control path this action is bound to, e.g. "<Mouse>/delta".
-        public string binding { get; }
+        readonly InputActionType type;
+        // The one control path this action is bound to, e.g. "<Mouse>/delta".
+        internal readonly string binding;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
         internal Vector2 m_Value;
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
         {
-            this.name = name;
             this.type = type;
             this.binding = binding;
         }

@@ -72,8 +72,6 @@ namespace UnityEngine
 
         public void SetPixel(int x, int y, Color color) => m_Data[Index(x, y)] = color;
 
-        public Color GetPixel(int x, int y) => m_Data[Index(x, y)];
-
         public void SetPixels(Color[] colors) => Array.Copy(colors, m_Data, m_Data.Length);
 
         public void Apply() => Array.Copy(m_Data, pixels, m_Data.Length);
