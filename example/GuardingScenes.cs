@@ -8,11 +8,13 @@ using UnityEngine;
 
 public static class GuardingScenes
 {
-    // Held W drives the discrete boats (action 1); the Vertical axis -0.5 gives continuous boats throttle 0.25.
+    // Held W drives the discrete boats (action 1); the Vertical axis -0.5 gives continuous boats
+    // throttle 0.25, and the Horizontal axis 0.05 turns them slowly.
     static void Keys()
     {
         Input.Hold(KeyCode.W);
         Input.SetAxis("Vertical", -0.5f);
+        Input.SetAxis("Horizontal", 0.05f);
     }
 
     static GameObject Asset() => Build.Thing("Asset", "asset", Vector3.zero, new Vector3(4, 2, 4), false);

@@ -57,7 +57,7 @@ public static class ToolsScene
         var line = runner.AddComponent<RunLine>();
         line.isRun = true;
         line.distance = 0.2f;
-        line.target = Boat("Goal", 40, 20);
+        line.target = Boat("Goal", 40, 30);
         var finder = runner.AddComponent<checkObstacle>();
 
         // J15: a pitched ferry under way, its follower and UI marker; a spiralling boat.

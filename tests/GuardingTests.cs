@@ -71,7 +71,8 @@ public class GuardingTests
         // Step 300: the time limit interrupted every agent and put every boat back at its start.
         var env = Object.FindObjectsOfType<AssetGuardingEnvController>(true)[0];
         Assert.All(env.defenderList, i => Assert.Equal(i.StartingPos, i.Agent.defender.transform.position));
-        Assert.All(env.attackerList, i => Assert.Equal(i.StartingPos, i.Agent.attacker.transform.position));
+        Assert.All(env.attackerList, i => Assert.Equal((i.StartingPos, i.StartingRot), (i.Agent.attacker.transform.position, i.Agent.attacker.transform.rotation)));
+        Assert.All(env.defenderList, i => Assert.Equal(i.StartingRot, i.Agent.defender.transform.rotation));
         // D1 rammed A1 (+1/-1), A2 hit the asset (defenders -1, attackers +1).
         Assert.Equal(new[] { 0f, -1, 0, 1, 1, 1 }, Rewards("D1", "D2", "A1", "A2", "A3", "A4"));
         scene.Run(100);
@@ -96,7 +97,8 @@ public class GuardingTests
         // A2 hit the asset on step 201 of the episode: back at its start with a fresh trail.
         Assert.Equal(10, Get<PrireLiaAttackerAgent>("A2").draw.points.Count);
         Assert.Equal(30.6f, Pos("A2").z, 1);
-        Assert.Equal(211, env.drawLines.First(l => l.DrawObject.name == "D1").line.positionCount);
+        var d1 = env.drawLines.First(l => l.DrawObject.name == "D1").line;
+        Assert.Equal((211, Color.white, Color.red), (d1.positionCount, d1.material.color, Get<PrireLiaAttackerAgent>("A2").draw.line.material.color));
     }
 
     [Theory]

@@ -38,7 +38,7 @@ public class ToolsTests
         Assert.Equal("Ship", runner.closestObj.name);
         scene.Run(20);
         Assert.Equal("Defender", runner.closestObj.name);
-        scene.Run(40);
+        scene.Run(45);
         Assert.Null(runner.closestObj);
     }
 
@@ -51,7 +51,9 @@ public class ToolsTests
         var radii = Enumerable.Range(0, 100).Select(_ => { scene.Run(1); return circle.position.magnitude; }).ToList();
         Assert.InRange(radii.Max(), 1f, 1.1f);
         Assert.True(radii.Skip(radii.IndexOf(radii.Max())).Min() < 0.01f && radii.Last() > 0.5f);   // out, back to 0, out again
-        Assert.True(new Vector3(20, 0, 20) == Find<RunLine>("Runner").transform.position);
+        // 0.2 a step toward the goal at (40, 30), bending as the direction is taken anew each step.
+        var run = Find<RunLine>("Runner").transform.position - new Vector3(0, 0, 20);
+        Assert.True(Mathf.Abs(run.magnitude - 20) < 1e-3f && run.z > 4.5f);
         // Both followers run in FixedUpdate, before the physics step moves the ferry.
         var before = ferry.position - ferry.GetComponent<Rigidbody>().velocity * Time.deltaTime;
         var follower = Find<FollowShip>("Follower").transform;

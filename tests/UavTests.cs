@@ -24,7 +24,8 @@ public class UavTests
         Assert.Equal(new[] { 5f, -2f, -2f }, agent.EpisodeRewards.Take(3));
         Assert.Equal(9, agent.GetObservations().Count);
         var p = agent.Target.transform.localPosition;
-        Assert.True(Mathf.Abs(p.x) <= 8 && Mathf.Abs(p.y - 5) <= 3 && Mathf.Abs(p.z) <= 8);
+        // Spawned in the agent's area, away from where the scene put it.
+        Assert.True(Mathf.Abs(p.x) <= 8 && Mathf.Abs(p.y - 5) <= 3 && Mathf.Abs(p.z) <= 8 && p != new Vector3(3, 5, 3));
     }
 
     [Fact]

@@ -20,15 +20,18 @@ public class UsvTests
         var tags = Object.FindObjectsOfType<USVExpertController>(true).Select(e => (e.gameObject.name, e.gameObject.tag, e.GetComponent<Labeling>().labels.Single()));
         Assert.Equal(new[] { ("Attacker", "ship_doubt", "ship_doubt"), ("Boat", "ship_danger", "ship_danger"), ("FarBoat", "ship_regular", "ship_regular") }, tags);
         float t = 0;
-        while (env.attack_score.text == "0")
+        for (int frame = 0; env.attack_score.text == "0" && frame < 1000; frame++)
         {
             t = env.m_ResetTimer + 1;
             scene.Run(1);
         }
         // -1 for starting on the asset, +1 for ramming the boat ahead, then the hit's time-scaled penalty.
         Assert.Equal(-1 + 1 + (t - 300) / (t + 1), d.EpisodeRewards.Single(), 4);
+        // The reset sends the circling asset back to the centre.
+        scene.Run(1);
+        Assert.True(env.asset.transform.position == Vector3.zero);
         // The defender stays on the asset: the attacker turns away until the time limit; then it rams again.
-        scene.Run(420);
+        scene.Run(419);
         Assert.Equal(("1", "1", "1"), (env.defender_score.text, env.attack_score.text, env.defender_num.text));
         Assert.Equal(-1f, d.EpisodeRewards[1]);
         Assert.Equal(40, d.GetObservations().Count);
@@ -56,13 +59,13 @@ public class UsvTests
         var env = One<USVThreatSearchEnvController>();
         var s = env.defenderUSVsList.Select(i => i.Agent).ToList();
         var threat = env.attackUSVsList[0].Agent.transform;
-        while (threat.position.y < 1)
+        for (int frame = 0; threat.position.y < 1 && frame < 1000; frame++)
         {
             scene.Run(1);
         }
         Assert.Equal((100.5f, "1", 1f, env.m_ResetTimer.ToString()), (threat.position.y, env.search_num.text, s[0].GetCumulativeReward(), env.search_time.text));
         float t = 0;
-        while (s[0].CompletedEpisodes == 0)
+        for (int frame = 0; s[0].CompletedEpisodes == 0 && frame < 1000; frame++)
         {
             t = env.m_ResetTimer + 1;
             scene.Run(1);
@@ -83,7 +86,7 @@ public class UsvTests
         scene.Run(1);
         Assert.Equal(-0.001f * 60, n.GetCumulativeReward(), 4);
         float before = 0;
-        while (n.CompletedEpisodes == 0)
+        for (int frame = 0; n.CompletedEpisodes == 0 && frame < 1000; frame++)
         {
             before = n.GetCumulativeReward();
             scene.Run(1);

@@ -118,7 +118,6 @@ namespace UnityEngine
         public bool CompareTag(string tag) => m_GameObject.CompareTag(tag);
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
 
         // Called right after the component is put on its object, before any message.
         internal virtual void OnAttached()

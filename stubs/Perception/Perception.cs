@@ -51,16 +51,10 @@ namespace UnityEngine.Perception.GroundTruth
 
     public abstract class GroundTruthCrossPipelinePass
     {
-        public Camera targetCamera;
         // Host-side: the calls ("Setup", "Execute " + buffer name, "Cleanup"); the last Execute's camera and buffer.
         public readonly List<string> calls = new List<string>();
         public Camera executedCamera;
         public CommandBuffer executedCommandBuffer;
-
-        protected GroundTruthCrossPipelinePass(Camera targetCamera)
-        {
-            this.targetCamera = targetCamera;
-        }
 
         public virtual void Setup() => calls.Add("Setup");
 
@@ -76,30 +70,22 @@ namespace UnityEngine.Perception.GroundTruth
 
     public class InstanceSegmentationCrossPipelinePass : GroundTruthCrossPipelinePass
     {
-        public InstanceSegmentationCrossPipelinePass(Camera targetCamera) : base(targetCamera)
+        public InstanceSegmentationCrossPipelinePass(Camera targetCamera)
         {
         }
     }
 
     public class LensDistortionCrossPipelinePass : GroundTruthCrossPipelinePass
     {
-        // Host-side.
-        public RenderTexture targetTexture;
-
-        public LensDistortionCrossPipelinePass(Camera targetCamera, RenderTexture targetTexture) : base(targetCamera)
+        public LensDistortionCrossPipelinePass(Camera targetCamera, RenderTexture targetTexture)
         {
-            this.targetTexture = targetTexture;
         }
     }
 
     public class SemanticSegmentationCrossPipelinePass : GroundTruthCrossPipelinePass
     {
-        // Host-side.
-        public SemanticSegmentationLabelConfig labelConfig;
-
-        public SemanticSegmentationCrossPipelinePass(Camera targetCamera, SemanticSegmentationLabelConfig labelConfig) : base(targetCamera)
+        public SemanticSegmentationCrossPipelinePass(Camera targetCamera, SemanticSegmentationLabelConfig labelConfig)
         {
-            this.labelConfig = labelConfig;
         }
     }
 }

@@ -46,14 +46,12 @@ namespace UnityEngine.Rendering.Universal
 
     public abstract class ScriptableRenderPass
     {
-        // Host-side types: the engine keeps render target identifiers.
+        // Host-side: the colour target given (the engine keeps render target identifiers).
         public RenderTexture colorAttachment { get; private set; }
-        public RenderBuffer depthAttachment { get; private set; }
 
         public void ConfigureTarget(RenderTexture colorAttachment, RenderBuffer depthAttachment)
         {
             this.colorAttachment = colorAttachment;
-            this.depthAttachment = depthAttachment;
         }
 
         public abstract void Execute(ScriptableRenderContext context, ref RenderingData renderingData);

@@ -17,12 +17,6 @@ namespace UnityEngine
 
     public struct RenderBuffer
     {
-        readonly RenderTexture m_Texture;
-
-        internal RenderBuffer(RenderTexture texture)
-        {
-            m_Texture = texture;
-        }
     }
 
     public class Texture : Object
@@ -52,7 +46,7 @@ namespace UnityEngine
         {
         }
 
-        public RenderBuffer depthBuffer => new RenderBuffer(this);
+        public RenderBuffer depthBuffer => new RenderBuffer();
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
         {
