@@ -30,6 +30,10 @@ public class UsvTests
         // The reset sends the circling asset back to the centre.
         scene.Run(1);
         Assert.True(env.asset.transform.position == Vector3.zero);
+        // The attacker starts its round again at the first waypoint.
+        var attacker = env.attackUSVsList[0].Agent;
+        var toWaypoint = attacker.getAgngle(attacker.transform.forward, attacker.targets[0].position - attacker.transform.position);
+        Assert.Equal(Math.Sign(toWaypoint), Math.Sign(attacker.getController().input.Steering));
         // The defender stays on the asset: the attacker turns away until the time limit; then it rams again.
         scene.Run(419);
         Assert.Equal(("1", "1", "1"), (env.defender_score.text, env.attack_score.text, env.defender_num.text));
@@ -167,6 +171,20 @@ public class UsvTests
         Assert.Equal((reward, count), (d.GetCumulativeReward(), env.defender_num.text));
     }
 
+    [Theory]
+    [InlineData(false, "ship_danger", "1")]
+    [InlineData(true, "ship_danger", "1")]
+    [InlineData(true, "ship_doubt", "0")]
+    public void AssetMonitorEndsTheEpisodeOnDangerOnly(bool trigger, string tag, string attacks)
+    {
+        var (env, _) = Defense(100);
+        env.asset.GetComponent<BoxCollider>().isTrigger = trigger;
+        env.asset.AddComponent<AssetMonitor>().area = env.gameObject;
+        Build.Boat("Ship", tag, Vector3.zero, 0);
+        Host.Step();
+        Assert.Equal(attacks, env.attack_score.text);
+    }
+
     // A search area alone: one searcher at the origin, two threats far off.
     static (USVThreatSearchEnvController, USVSearchAgent) Search()
     {
@@ -247,7 +265,10 @@ public class UsvTests
         }
         int[] Box(int x, int y, int w, int h) => Enumerable.Range(y, h).SelectMany(r => Enumerable.Range(r * 20 + x, w)).ToArray();
         Assert.Equal(Box(13, 2, 5, 5), Painted());
+        // The capture cleared ShouldCapture: the engine's own renders capture nothing more.
         target.transform.position = new Vector3(-5.5f, -5.5f, 10);
+        p.GetComponent<Camera>().Render();
+        Assert.Equal(13.5f, p.Get_boundingBoxInfos().Single().boundingBox.x, 3);
         Assert.Equal(Box(2, 13, 5, 5), Painted());
         // Jitter, on a box in the middle (8.5-12.5 both ways): each edge moves 0-3 further.
         target.transform.position = new Vector3(0.5f, -0.5f, 10);
@@ -273,6 +294,10 @@ public class UsvTests
         d.CollectObservations(sensor);
         var box = p.Get_boundingBoxInfos().Single().boundingBox;
         Assert.Equal(new[] { box.x, box.y, box.height, box.width, 1 }.Concat(new float[35]), sensor.Observations);
+        // Behind the camera: no box.
+        Object.FindObjectsOfType<Labeling>(true).Single().transform.position = new Vector3(0, 0, -10);
+        d.camera_.Render();
+        Assert.Empty(p.Get_boundingBoxInfos());
     }
 
     [Fact]
