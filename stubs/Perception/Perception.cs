@@ -56,7 +56,7 @@ namespace UnityEngine.Perception.GroundTruth
         public Camera executedCamera;
         public CommandBuffer executedCommandBuffer;
 
-        public virtual void Setup() => calls.Add("Setup");
+        public void Setup() => calls.Add("Setup");
 
         public void Execute(ScriptableRenderContext renderContext, CommandBuffer cmd, Camera camera, CullingResults cullingResult)
         {
@@ -65,7 +65,7 @@ namespace UnityEngine.Perception.GroundTruth
             executedCommandBuffer = cmd;
         }
 
-        public virtual void Cleanup() => calls.Add("Cleanup");
+        public void Cleanup() => calls.Add("Cleanup");
     }
 
     public class InstanceSegmentationCrossPipelinePass : GroundTruthCrossPipelinePass
