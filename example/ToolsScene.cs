@@ -86,8 +86,9 @@ public static class ToolsScene
         var dock = Boat("Dock", 20, -10);
         Boat("Pier", 23, -6).transform.parent = dock.transform;
 
-        // J17, J18: templates; two guarded controllers, the working one woken at frame 5.
+        // J17, J18: templates under a generator scaled by 2; two guarded controllers, the working one woken at frame 5.
         var generator = new GameObject("Obstacles").AddComponent<ObstacleGenerator>();
+        generator.transform.localScale = Vector3.one * 2;
         generator.ObstacleCounts.Add(new ObjectCount { Go = Boat("Rock", -20, 0), Count = 3 });
         generator.ObstacleCounts.Add(new ObjectCount { Go = Boat("Buoy", -25, 0), Count = 1 });
         var resources = new PostProcessResources();
@@ -140,12 +141,12 @@ public static class ToolsScene
             Utils.DrawCircleArea(new Vector3(0, 0, -10), 2, Color.yellow);
             var lines = drawn.Where(d => d.Kind == "Line").ToList();
             Console.WriteLine($"Gizmos: {lines.Count(d => d.Color == Color.green)} circle lines, {lines.Count(d => d.Color == Color.red)} spawn-box lines (y {lines.Last().From.y}), {drawn.Count(d => d.Kind == "Sphere")} spheres");
-            Console.WriteLine($"ObstacleGenerator: {string.Join(", ", generator.Obstacles.Select(o => o.name + (o.transform.parent == generator.transform ? " (child)" : "")))}");
+            Console.WriteLine($"ObstacleGenerator: {string.Join(", ", generator.Obstacles.Select(o => o.name + (o.transform.parent == generator.transform ? " (child)" : "") + " size " + o.GetComponent<Collider>().bounds.size))}");
             foreach (var cam in Object.FindObjectsOfType<Camera>(true))
             {
                 var g = cam.gameObject;
                 var layers = Object.FindObjectsOfType<PostProcessLayer>(true).Where(p => p.gameObject == g).ToList();
-                Console.WriteLine($"{g.name} active {g.activeSelf}: layer {g.layer}, {layers.Count} PostProcessLayer {layers[0].antialiasingMode}, resources {layers[0].resources == resources}");
+                Console.WriteLine($"{g.name} active {g.activeSelf}: layer {g.layer}, {layers.Count} PostProcessLayer" + string.Concat(layers.Select(l => $" {l.antialiasingMode}, resources {l.resources == resources}")));
             }
             // The renderer's part: build, execute with this frame's camera, clean up.
             var rt = new RenderTexture(64, 64, 0);

@@ -67,7 +67,7 @@ public class GuardingTests
     [Fact]
     public void AssetGuardingRunsRamsHitsAndTimeLimit()
     {
-        var scene = Scene.Load("AssetGuarding").Run(300);
+        var scene = Scenes.Load("AssetGuarding").Run(300);
         // Step 300: the time limit interrupted every agent and put every boat back at its start.
         var env = Object.FindObjectsOfType<AssetGuardingEnvController>(true)[0];
         Assert.All(env.defenderList, i => Assert.Equal(i.StartingPos, i.Agent.defender.transform.position));
@@ -77,17 +77,18 @@ public class GuardingTests
         Assert.Equal(new[] { 0f, -1, 0, 1, 1, 1 }, Rewards("D1", "D2", "A1", "A2", "A3", "A4"));
         scene.Run(100);
         Assert.Equal((1f, -1f), (Get<Agent>("D1").GetCumulativeReward(), Get<Agent>("A1").GetCumulativeReward()));
-        // Moved on their actions: D1 at 8 units/s (W), D2 at 2.5 (axis -0.5); A1 was sent back at step 86.
+        // Moved on their actions: D1 at 8 units/s (W), D2 at 2.5 (axis -0.5); A1 (7 units/s) was sent
+        // back at step 79, when its box, 4 wide heading east, came within 1 + 2 of D1's 2-wide one.
         Assert.Equal(-32f, Pos("D1").z, 1);
         Assert.Equal(-50f, Pos("D2").x, 1);
-        Assert.Equal(-18.04f, Pos("A1").x, 1);
+        Assert.Equal(-20f + 21 * 0.14f, Pos("A1").x, 2);
         Assert.Equal(new[] { "attacker " + Color.red, "ship_regular " + Color.green, "ship_doubt " + Orange }, new[] { Look("A2"), Look("A3"), Look("A4") });
     }
 
     [Fact]
     public void PrireLiaRunsRamsHitsTrailsAndTimeLimit()
     {
-        var scene = Scene.Load("PrireLia").Run(300);
+        var scene = Scenes.Load("PrireLia").Run(300);
         var env = Object.FindObjectsOfType<PrireLiaEnvController>(true)[0];
         Assert.All(env.attackerList, i => Assert.Equal(i.StartingPos, i.Agent.attacker.transform.position));
         Assert.All(env.drawLines, l => Assert.Empty(l.points));
@@ -111,7 +112,7 @@ public class GuardingTests
     public void AttackerIsRetaggedByDistanceAndHeading(string kind, float distance, float offAsset, string tag)
     {
         Agent agent = null;
-        Scene.Setup(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, distance), 180 + offAsset, false, true));
+        Scenes.Setup(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, distance), 180 + offAsset, false, true));
         Host.Step();
         Assert.Equal(tag + " " + (tag == "ship_doubt" ? Orange : tag == "ship_regular" ? Color.green : Color.red), Look(agent));
     }
@@ -125,7 +126,7 @@ public class GuardingTests
     public void DiscreteActionTable(string kind, float[] throttle, float[] steering)
     {
         Agent agent = null;
-        Scene.Setup(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, 50), 0, false));
+        Scenes.Setup(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, 50), 0, false));
         foreach (var index in new[] { 1, 2, 3, 4, 0, 5, 6 })
         {
             agent.Policy = b =>
@@ -148,7 +149,7 @@ public class GuardingTests
     public void ContinuousThrottleMapping(string kind)
     {
         Agent agent = null;
-        Scene.Setup(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, 50), 0, true));
+        Scenes.Setup(() => agent = Boat(kind, Asset(), "B", "ship_regular", new Vector3(0, 0, 50), 0, true));
         foreach (var (a, s, throttle, steering) in new[] { (-1f, -2f, 0f, -1f), (0f, 0.5f, 0.5f, 0.5f), (1f, 2f, 1f, 1f) })
         {
             Input.SetAxis("Vertical", a);
@@ -174,7 +175,7 @@ public class GuardingTests
     {
         Agent agent = null;
         var at = new Vector3(0, 0, 50);
-        Scene.Setup(() =>
+        Scenes.Setup(() =>
         {
             agent = Boat(kind, null, "B", tag, Vector3.zero, 0, false);
             Build.Thing("Other", otherTag, at, Vector3.one, false);
@@ -194,7 +195,7 @@ public class GuardingTests
     public void UnderAttackRewards(bool trigger, string tag, float paid)
     {
         var agents = new List<Agent>();
-        Scene.Setup(() =>
+        Scenes.Setup(() =>
         {
             var asset = Asset(trigger);
             var env = new GameObject("Env").AddComponent<AssetGuardingEnvController>();
@@ -224,7 +225,7 @@ public class GuardingTests
         PrireLiaDefenderAgent d = null;
         PrireLiaAttackerAgent a = null;
         var start = new Vector3(0, 0, 50);
-        Scene.Setup(() =>
+        Scenes.Setup(() =>
         {
             var asset = Asset(trigger);
             var env = new GameObject("Env").AddComponent<PrireLiaEnvController>();

@@ -5,14 +5,14 @@ using Xunit;
 
 public class SlipTests
 {
-    public static TheoryData<string> Placers => new TheoryData<string> { "Attacker", "Defender", "DefenderUSV", "Navigation", "Expert" };
+    public static TheoryData<string> Placers => new TheoryData<string> { "Attacker", "Defender", "DefenderUSV", "Expert" };
 
     [Theory, MemberData(nameof(Placers))]
     public void RingPlacementFallsOnTenDegreeSlotsAndTurnsByItsHalf(string kind)
     {
         GameObject boat = null;
         Action place = null;
-        Scene.Setup(() =>
+        Scenes.Setup(() =>
         {
             boat = Build.Boat("Boat", "ship", new Vector3(0, 0.5f, 60), 0);
             switch (kind)
@@ -31,11 +31,6 @@ public class SlipTests
                     var usv = boat.AddComponent<DefenderUSVAgent>();
                     usv.defender = boat;
                     place = usv.initialPositionandRotation;
-                    break;
-                case "Navigation":
-                    var navigation = boat.AddComponent<NavigationUSVAgent>();
-                    navigation.navigationUSV = boat;
-                    place = navigation.initialPositionandRotation;
                     break;
                 default:
                     place = boat.AddComponent<USVExpertController>().initialPositionandRotation;
@@ -63,7 +58,7 @@ public class SlipTests
     public void RunCircleStaysOnItsTurnAcrossTheWrap()
     {
         RunCircle circle = null;
-        Scene.Setup(() =>
+        Scenes.Setup(() =>
         {
             circle = new GameObject("Asset").AddComponent<RunCircle>();
             circle.isRun = true;

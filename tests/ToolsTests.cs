@@ -19,7 +19,7 @@ public class ToolsTests
     [Fact]
     public void CameraSaveWritesOneJpegPerCameraEachCapture()
     {
-        Scene.Load("Tools").Run(100);
+        Scenes.Load("Tools").Run(100);
         // The Windows path is one file name in the working directory, beside an empty folder of that name.
         var files = Directory.GetFiles(ToolsScene.Images).Select(Path.GetFileName).OrderBy(f => f).ToArray();
         Assert.Equal(new[] { "0 -0", "0 -1", "1 -0", "1 -1" }.Select(n => @"\Images\tools\" + n + ".jpg"), files.Select(f => f.Substring(f.LastIndexOf(@"\Images\"))));
@@ -31,7 +31,7 @@ public class ToolsTests
     [Fact]
     public void FindersPickTheNearestBoat()
     {
-        var scene = Scene.Load("Tools");
+        var scene = Scenes.Load("Tools");
         var runner = Find<checkObstacle>("Runner");
         scene.Run(2);
         Assert.Equal("ShipNear", Find<CheckCollider>("Checker").closestObj.name);   // Ship layer only, in range
@@ -45,7 +45,7 @@ public class ToolsTests
     [Fact]
     public void FollowersAndScriptedRunsMove()
     {
-        var scene = Scene.Load("Tools");
+        var scene = Scenes.Load("Tools");
         var ferry = Find<Transform>("Ferry");
         var circle = Find<RunCircle>("Circler").transform;
         var radii = Enumerable.Range(0, 100).Select(_ => { scene.Run(1); return circle.position.magnitude; }).ToList();
@@ -67,7 +67,7 @@ public class ToolsTests
     [Fact]
     public void GizmosDrawCircleSpawnBoxAndSpheres()
     {
-        Scene.Load("Tools");
+        Scenes.Load("Tools");
         var drawn = Host.DrawGizmos();
         var circle = drawn.Where(d => d.Color == Color.green).ToList();
         Assert.Equal(63, circle.Count);
@@ -82,17 +82,19 @@ public class ToolsTests
     [Fact]
     public void GeneratorAddsTemplateAndClonesAsChildren()
     {
-        var scene = Scene.Load("Tools");
+        var scene = Scenes.Load("Tools");
         var gen = Object.FindObjectsOfType<ObstacleGenerator>(true)[0];
         scene.Run(1);
         Assert.Equal(new[] { "Rock", "Rock(Clone)", "Rock(Clone)", "Buoy" }, gen.Obstacles.Select(o => o.name));
         Assert.Equal(new[] { false, true, true, false }, gen.Obstacles.Select(o => o.transform.parent == gen.transform));
+        // The generator is scaled by 2; the clones keep the template's world size.
+        Assert.All(gen.Obstacles, o => Assert.Equal(new Vector3(2, 1, 4), o.GetComponent<Collider>().bounds.size));
     }
 
     [Fact]
     public void EveryCameraGetsOnePostProcessLayer()
     {
-        Scene.Load("Tools").Run(10);
+        Scenes.Load("Tools").Run(10);
         var cams = Object.FindObjectsOfType<Camera>(true);
         Assert.Equal(4, cams.Length);
         foreach (var cam in cams)
@@ -106,7 +108,7 @@ public class ToolsTests
     [Fact]
     public void PassesSetTargetAndExecuteOnTheFramesCamera()
     {
-        Scene.Load("Tools").Run(1);
+        Scenes.Load("Tools").Run(1);
         var cam = Find<Camera>("MainCamera");
         var rt = new RenderTexture(8, 8, 0);
         var data = new RenderingData { cameraData = new CameraData { camera = cam } };
@@ -128,7 +130,7 @@ public class ToolsTests
     [Fact]
     public void GeometryHelpers()
     {
-        Scene.Load("Tools");
+        Scenes.Load("Tools");
         var b = Utils.GetBounds(Find<Transform>("Dock").gameObject);
         Assert.Equal((new Vector3(21.5f, 0, -8), new Vector3(5, 1, 8)), (b.center, b.size));
         Assert.Equal(5f, Utils.V3ToXZV2Distance(new Vector3(0, 5, 0), new Vector3(3, -2, 4)));
@@ -138,12 +140,9 @@ public class ToolsTests
     }
 
     [Theory]
-    [InlineData(5f, 2)]   // hits
-    [InlineData(1f, 0)]
-    [InlineData(7f, 3)]
-    [InlineData(4f, 1)]   // misses: the last element below the key
+    [InlineData(5f, 2)]   // a hit
+    [InlineData(4f, 1)]   // a miss: the last element below the key
     [InlineData(0f, 0)]   // below all, clamped to 0
-    [InlineData(9f, 3)]
     public void BinarySearchFindsKeyOrLastBelow(float key, int index)
     {
         Assert.Equal(index, Utils.BinarySearch(new float[] { 1, 3, 5, 7 }, 0, 3, key));

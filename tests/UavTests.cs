@@ -1,5 +1,7 @@
 // Tests of the UAV scene's jobs (J6-J8, J10, J11), InitialScene (J9) and the rules they rest on.
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Common;
@@ -18,7 +20,7 @@ public class UavTests
     [Fact]
     public void DroneReachesTargetThenFailsOnWallAndPillar()
     {
-        var scene = Scene.Load("UAV");
+        var scene = Scenes.Load("UAV");
         var agent = Pilot();
         scene.Run(150);
         Assert.Equal(new[] { 5f, -2f, -2f }, agent.EpisodeRewards.Take(3));
@@ -31,7 +33,7 @@ public class UavTests
     [Fact]
     public void DefenderActionsReachFeedsAndEpisodeStartZeroesMomentum()
     {
-        var scene = Scene.Load("UAV");
+        var scene = Scenes.Load("UAV");
         var agent = Object.FindObjectsOfType<UAVDefenderAgent>(true)[0];
         var feeds = agent.GetComponent<DroneMovement>();
         scene.Run(5);
@@ -49,7 +51,7 @@ public class UavTests
         int fired = 0;
         Action count = () => fired += Object.FindObjectsOfType<UAVAgent>(true).Length;
         InitializeSettings.PostAwake += count;
-        var scene = Scene.Load("UAV");
+        var scene = Scenes.Load("UAV");
         InitializeSettings.PostAwake -= count;
         Assert.Equal(3, fired);
         var areas = Object.FindObjectsOfType<Transform>(true).Where(t => t.gameObject.name.StartsWith("TrainingArea")).ToList();
@@ -65,7 +67,7 @@ public class UavTests
     [Fact]
     public void CameraFollowsOrbitsRaisesAndZooms()
     {
-        var scene = Scene.Load("UAV");
+        var scene = Scenes.Load("UAV");
         var cam = Object.FindObjectsOfType<SmoothCamera>(true)[0];
         scene.Run(60);
         // The drone stops, and the camera settles where nine deltas of 40 (36 degrees), the height clamp and the zoom put it.
@@ -80,7 +82,7 @@ public class UavTests
     [Fact]
     public void TimescaleKeysSetAndDouble()
     {
-        var scene = Scene.Load("UAV");
+        var scene = Scenes.Load("UAV");
         scene.Run(200);
         var seen = Enumerable.Range(0, 5).Select(_ => { scene.Run(2); return Time.timeScale; }).ToArray();
         Assert.Equal(new[] { 3f, 6f, 12f, 9f, 1f }, seen);
@@ -93,6 +95,21 @@ public class UavTests
         new GameObject("Boot").AddComponent<InitialScene>();
         Host.Step();
         Assert.True(Application.QuitRequested);
+    }
+
+    // The start, run as its own process so that --scene is on its command line.
+    [Fact]
+    public void StartWithSceneArgumentLoadsThatScene()
+    {
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+        foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "Example.dll"), "--scene", "Tools", "--frames", "1" })
+        {
+            start.ArgumentList.Add(arg);
+        }
+        using var process = Process.Start(start);
+        string output = process.StandardOutput.ReadToEnd();
+        Assert.True(process.WaitForExit(60000));
+        Assert.Contains("== Tools after 1 frames ==", output);
     }
 
     [Fact]

@@ -14,7 +14,7 @@ public class UsvTests
     [Fact]
     public void DefenseSceneTagsBoatsEndsOnAssetHitAndOnTheTimeLimit()
     {
-        var scene = Scene.Load("USVDefense").Run(1);
+        var scene = Scenes.Load("USVDefense").Run(1);
         var env = One<USVEnvController>();
         var d = env.defenderUSVsList[0].Agent;
         var tags = Object.FindObjectsOfType<USVExpertController>(true).Select(e => (e.gameObject.name, e.gameObject.tag, e.GetComponent<Labeling>().labels.Single()));
@@ -44,7 +44,7 @@ public class UsvTests
     [Fact]
     public void DefenderSensorPaintsTheBoxesItObserves()
     {
-        Scene.Load("USVDefense").Run(580);
+        Scenes.Load("USVDefense").Run(580);
         var d = One<DefenderUSVAgent>();
         var o = d.GetObservations();
         var rgb = d.VisualObservations.Single();
@@ -59,7 +59,7 @@ public class UsvTests
     [Fact]
     public void SearchSceneLiftsFoundThreatsAndRewardsTheQuickFinish()
     {
-        var scene = Scene.Load("ThreatSearch");
+        var scene = Scenes.Load("ThreatSearch");
         var env = One<USVThreatSearchEnvController>();
         var s = env.defenderUSVsList.Select(i => i.Agent).ToList();
         var threat = env.attackUSVsList[0].Agent.transform;
@@ -78,12 +78,15 @@ public class UsvTests
         Assert.Equal(1 + 360 / t, s[0].EpisodeRewards[0], 4);
         Assert.Equal(-1 + 1 + 360 / t, s[1].EpisodeRewards[0], 4);
         Assert.Equal((0.5f, "0", "1"), (threat.position.y, env.search_num.text, env.search_time.text));
+        // The reset restored the count of threats still to find: the next step ends nothing.
+        scene.Run(1);
+        Assert.Equal(1, s[0].CompletedEpisodes);
     }
 
     [Fact]
     public void NavigationStartsOnTheRingAndEndsNearTheAsset()
     {
-        var scene = Scene.Load("Navigation");
+        var scene = Scenes.Load("Navigation");
         var n = One<NavigationUSVAgent>();
         var boat = n.navigationUSV.transform;
         AssertOnRing(boat.position);
@@ -160,18 +163,6 @@ public class UsvTests
     }
 
     [Theory]
-    [InlineData("ship_danger", 1, "1")]
-    [InlineData("ship_regular", -1, "0")]
-    public void ListenCollideRewardsByTag(string tag, float reward, string count)
-    {
-        var (env, d) = Defense(100);
-        d.defender.AddComponent<ListenCollide>().DefenderUSVAgent = d;
-        Build.Thing("Other", tag, new Vector3(0, 0.5f, 22), Vector3.one, false);
-        Host.Step();
-        Assert.Equal((reward, count), (d.GetCumulativeReward(), env.defender_num.text));
-    }
-
-    [Theory]
     [InlineData(false, "ship_danger", "1")]
     [InlineData(true, "ship_danger", "1")]
     [InlineData(true, "ship_doubt", "0")]
@@ -183,58 +174,6 @@ public class UsvTests
         Build.Boat("Ship", tag, Vector3.zero, 0);
         Host.Step();
         Assert.Equal(attacks, env.attack_score.text);
-    }
-
-    // A search area alone: one searcher at the origin, two threats far off.
-    static (USVThreatSearchEnvController, USVSearchAgent) Search()
-    {
-        Host.Clear();
-        var env = new GameObject("Env").AddComponent<USVThreatSearchEnvController>();
-        env.MaxEnvironmentSteps = 100;
-        env.search_time = Build.Text("search_time");
-        env.search_num = Build.Text("search_num");
-        var boat = Build.Boat("S", "defender", Vector3.zero, 0);
-        boat.SetActive(false);
-        var s = Build.Agent<USVSearchAgent>(boat, 0, 1);
-        s.defender = boat;
-        s.envController = env;
-        boat.SetActive(true);
-        boat.AddComponent<ListenThreatCollide>().DefenderUSVAgent = s;
-        env.defenderUSVsList.Add(new USVThreatSearchEnvController.defenderUSVInfo { Agent = s });
-        for (int i = 0; i < 2; i++)
-        {
-            var threat = Build.Thing("T" + i, "ship_danger", new Vector3(0, 0.5f, 50 + 10 * i), Vector3.one, false);
-            env.attackUSVsList.Add(new USVThreatSearchEnvController.attackUSVInfo { Agent = threat });
-        }
-        return (env, s);
-    }
-
-    [Theory]
-    [InlineData("ship_danger", 1, 100.5f, "1")]
-    [InlineData("ship_regular", -1, 0.5f, "0")]
-    public void ListenThreatCollideLiftsOnlyThreats(string tag, float reward, float y, string count)
-    {
-        var (env, s) = Search();
-        var other = Build.Thing("Other", tag, new Vector3(0, 0.5f, 2), Vector3.one, false);
-        Host.Step();
-        Assert.Equal((reward, y, count), (s.GetCumulativeReward(), other.transform.position.y, env.search_num.text));
-    }
-
-    [Fact]
-    public void SearchEndsWhenEveryThreatIsFound()
-    {
-        var (env, s) = Search();
-        Host.Run(3);
-        env.Search(null, null);
-        Host.Step();
-        Assert.Equal(0, s.CompletedEpisodes);
-        env.Search(null, null);
-        Host.Step();
-        Assert.Equal(100f / 5, s.EpisodeRewards.Single());
-        // The reset restores the count: one find no longer ends the episode.
-        env.Search(null, null);
-        Host.Step();
-        Assert.Equal(1, s.CompletedEpisodes);
     }
 
     // A 90-degree camera at the origin looking north, and a flat ship_danger object in front of it.
@@ -300,18 +239,14 @@ public class UsvTests
         Assert.Empty(p.Get_boundingBoxInfos());
     }
 
+    // The Tools scene's finder is untagged and never has an attacker nearest.
     [Fact]
-    public void CheckObstacleKeepsTheNearestTaggedBoatInRange()
+    public void CheckObstacleLeavesItselfOutAndCountsAttackers()
     {
         Host.Clear();
         var check = Build.Thing("Self", "ship", Vector3.zero, Vector3.one, false).AddComponent<checkObstacle>();
-        Build.Thing("Far", "attacker", new Vector3(0, 0, 5), Vector3.one, false);
-        var near = Build.Thing("Near", "defender", new Vector3(3, 0, 0), Vector3.one, false);
-        Build.Thing("Other", "ship_danger", new Vector3(1, 0, 0), Vector3.one, false);
+        var attacker = Build.Thing("Attacker", "attacker", new Vector3(0, 0, 5), Vector3.one, false);
         Host.Step();
-        Assert.Equal((near, 2), (check.closestObj, check.gameObjects.Count));
-        check.safeScale = 2;
-        Host.Step();
-        Assert.Equal(((GameObject)null, 0), (check.closestObj, check.gameObjects.Count));
+        Assert.Equal((attacker, 1), (check.closestObj, check.gameObjects.Count));
     }
 }

@@ -1,14 +1,6 @@
 // Stand-in for NWH Dynamic Water Physics 2's ship controller: throttle gives forward speed, steering yaw rate.
 using UnityEngine;
 
-namespace NWH.DWP2
-{
-    // Stand-in for the asset's root namespace, which src/ only names in a using.
-    public class DWP2Object
-    {
-    }
-}
-
 namespace NWH.DWP2.ShipController
 {
     [System.Serializable]

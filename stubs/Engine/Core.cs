@@ -146,7 +146,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        // Keeps the world pose, as the engine does.
+        // Keeps the world pose and scale, as the engine does.
         public Transform parent
         {
             get => m_Parent;
@@ -154,11 +154,13 @@ namespace UnityEngine
             {
                 var p = position;
                 var r = rotation;
+                var s = lossyScale;
                 m_Parent?.children.Remove(this);
                 m_Parent = value;
                 value?.children.Add(this);
                 position = p;
                 rotation = r;
+                localScale = value == null ? s : Divide(s, value.lossyScale);
             }
         }
 

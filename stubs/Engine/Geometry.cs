@@ -52,8 +52,8 @@ namespace UnityEngine
         // x and y move the rect and keep its size.
         public float x { get => m_XMin; set => m_XMin = value; }
         public float y { get => m_YMin; set => m_YMin = value; }
-        public float width { get => m_Width; set => m_Width = value; }
-        public float height { get => m_Height; set => m_Height = value; }
+        public float width => m_Width;
+        public float height => m_Height;
 
         // xMax and yMax stretch the rect.
         public float xMax { get => m_XMin + m_Width; set => m_Width = value - m_XMin; }
@@ -66,8 +66,20 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
+        // The axis-aligned box around a box of this center and size on the object, turned and scaled with it.
+        internal static Bounds Enclosing(Transform t, Vector3 center, Vector3 size)
+        {
+            Quaternion r = t.rotation;
+            Vector3 h = Vector3.Scale(size, t.lossyScale) * 0.5f, x = r * Vector3.right * h.x, y = r * Vector3.up * h.y, z = r * Vector3.forward * h.z;
+            var extents = new Vector3(
+                Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x),
+                Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y),
+                Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
+            return new Bounds(t.position + r * Vector3.Scale(center, t.lossyScale), extents * 2f);
+        }
+
+        public Vector3 center => m_Center;
+        public Vector3 size => m_Extents * 2f;
         public Vector3 min => m_Center - m_Extents;
         public Vector3 max => m_Center + m_Extents;
 

@@ -11,11 +11,6 @@ namespace UnityEngine
 
         public int value { get; set; }
 
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.value;
-        }
-
         public static implicit operator LayerMask(int intVal)
         {
             return new LayerMask { value = intVal };

@@ -9,11 +9,7 @@ namespace UnityEngine
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-        public float this[int index]
-        {
-            get => index switch { 0 => x, 1 => y, _ => throw new System.IndexOutOfRangeException() };
-            set { if (index == 0) x = value; else if (index == 1) y = value; else throw new System.IndexOutOfRangeException(); }
-        }
+        public float this[int index] => index switch { 0 => x, 1 => y, _ => throw new System.IndexOutOfRangeException() };
 
         public float magnitude => Mathf.Sqrt(x * x + y * y);
 
@@ -22,7 +18,6 @@ namespace UnityEngine
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
     }
@@ -66,6 +61,7 @@ namespace UnityEngine
             t = Mathf.Clamp01(t);
             float ma = a.magnitude, mb = b.magnitude;
             Vector3 axis = Cross(a, b);
+            float angle = (float)System.Math.Atan2(axis.magnitude, Dot(a, b)) * Mathf.Rad2Deg;
             if (ma < 1e-5f || mb < 1e-5f || (axis.sqrMagnitude < 1e-12f * ma * ma * mb * mb && Dot(a, b) > 0f))
             {
                 return a + (b - a) * t;
@@ -74,7 +70,7 @@ namespace UnityEngine
             {
                 axis = Cross(a, Mathf.Abs(a.x) < 0.9f * ma ? right : up); // opposite: any axis normal to a
             }
-            return Quaternion.AngleAxis(Angle(a, b) * t, axis) * (a / ma) * (ma + (mb - ma) * t);
+            return Quaternion.AngleAxis(angle * t, axis) * (a / ma) * (ma + (mb - ma) * t);
         }
 
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
@@ -90,9 +86,7 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         // Equal when closer than 1e-5, as the engine does.
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
@@ -231,8 +225,6 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static int FloorToInt(float f) => (int)System.Math.Floor(f);
-        // Halves go to the even integer, as the engine does.
-
         public static float Min(params float[] values) => values.Length == 0 ? 0f : System.Linq.Enumerable.Min(values); // 0 when empty
     }
 

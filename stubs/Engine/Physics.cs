@@ -1,5 +1,5 @@
 // Stand-in for the engine's physics, plain: bodies move by their velocities, box colliders give
-// axis-aligned bounds, and colliders that start or stop touching send the trigger or collision
+// the axis-aligned bounds of their turned boxes, and colliders that start or stop touching send the trigger or collision
 // messages. There is no collision response.
 using System.Collections.Generic;
 using System.Linq;
@@ -42,15 +42,7 @@ namespace UnityEngine
         public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
 
-        public override Bounds bounds
-        {
-            get
-            {
-                var scale = transform.lossyScale;
-                var s = Vector3.Scale(size, scale);
-                return new Bounds(transform.position + Vector3.Scale(center, scale), new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)));
-            }
-        }
+        public override Bounds bounds => Bounds.Enclosing(transform, center, size);
     }
 
     public class Collision

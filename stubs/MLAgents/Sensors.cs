@@ -79,11 +79,6 @@ namespace Unity.MLAgents.Sensors
             get { return m_Observations.AsReadOnly(); }
         }
 
-        public void AddObservation(float observation)
-        {
-            m_Observations.Add(observation);
-        }
-
         public void AddObservation(IList<float> observation)
         {
             m_Observations.AddRange(observation);

@@ -59,14 +59,14 @@ namespace UnityEngine
         }
     }
 
-    // A unit cube: bounds from the object's position and scale.
+    // A unit cube: bounds from the object's position, rotation and scale.
     public class MeshRenderer : Renderer
     {
         public MeshRenderer() : base(new Material(Shader.Find("Standard")))
         {
         }
 
-        public override Bounds bounds => new Bounds(transform.position, transform.lossyScale);
+        public override Bounds bounds => Bounds.Enclosing(transform, Vector3.zero, Vector3.one);
     }
 
     public class LineRenderer : Renderer

@@ -53,8 +53,7 @@ namespace UnityEngine.Perception.GroundTruth
                 return;
             }
             ShouldCapture = false;
-            // The package registers pending labels once a frame before rendering; here the capture
-            // does it.
+            // Labels added since the last capture are registered before each capture.
             LabelManager.singleton.RegisterPendingLabels();
             var infos = new List<BoundingBoxInfo>();
             foreach (var labeling in LabelManager.singleton.registeredLabels)
