@@ -86,7 +86,8 @@ public static class ToolsScene
         var dock = Boat("Dock", 20, -10);
         Boat("Pier", 23, -6).transform.parent = dock.transform;
 
-        // J17, J18: templates under a generator scaled by 2; two guarded controllers, the working one woken at frame 5.
+        // J17, J18: templates under a generator scaled by 2; two guarded controllers, the working one
+        // woken at frame 5.
         var generator = new GameObject("Obstacles").AddComponent<ObstacleGenerator>();
         generator.transform.localScale = Vector3.one * 2;
         generator.ObstacleCounts.Add(new ObjectCount { Go = Boat("Rock", -20, 0), Count = 3 });
