@@ -1,4 +1,4 @@
-// The guarding scenes: AssetGuarding (J1) and PrireLia (J2), as their scene files would set them up.
+// The guarding scenes: AssetGuarding and PrireLia (guarding with trails), as their scene files would set them up.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +26,7 @@ public static class GuardingScenes
         return $"{Build.Show(agent)}; {Build.Show(boat)}, start {start}, throttle {input.Throttle:0.##}";
     }
 
-    // J1: D1 rams the red A1 (within 40) once; A2 runs in from 42 (orange, red within 40) and hits
+    // AssetGuarding: D1 rams the red A1 (within 40) once; A2 runs in from 42 (orange, red within 40) and hits
     // the asset at step 272; A3 heads away (green) and A4 comes in slowly from 60 (orange); the
     // time limit (300 steps) interrupts all and restores the start poses; the run ends 200 steps
     // into the second episode, after the ram and before the asset hit.
@@ -90,7 +90,7 @@ public static class GuardingScenes
         };
     }
 
-    // J2: D1 rams the red A1 (within 30): +1, A1 -0.25 and reset; D2 rams the green A3: -0.2, A3
+    // PrireLia: D1 rams the red A1 (within 30): +1, A1 -0.25 and reset; D2 rams the green A3: -0.2, A3
     // -0.25 and reset; A2 runs in from 32 and hits the asset at step 201: reset, trail cleared,
     // -0.25/+1; every boat leaves a trail; the time limit (300 steps) interrupts all and clears the
     // trails; the run ends 10 steps after the second asset hit.

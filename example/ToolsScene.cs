@@ -1,4 +1,4 @@
-// The Tools scene (J12, J14-J20): the tool scripts and helpers, set up as a scene file would.
+// The Tools scene: the tool scripts and helpers, set up as a scene file would.
 using System;
 using System.IO;
 using System.Linq;
@@ -37,7 +37,8 @@ public static class ToolsScene
         save.mCamera = new[] { Cam("Cam0", new Vector3(30, 10, 0)), Cam("Cam1", new Vector3(-30, 10, 0)) };
         Cam("SpareCamera", new Vector3(0, 10, 30)).gameObject.SetActive(false);
 
-        // J14: Ship-layer boats by the checker (one on Default, one too far); tagged boats by the runner.
+        // Nearest-boat finders: Ship-layer boats by the checker (one on Default, one too far); tagged
+        // boats by the runner.
         int ship = LayerMask.NameToLayer("Ship");
         GameObject Boat(string name, float x, float z, int layer = 0, string tag = "Untagged")
         {
@@ -60,7 +61,7 @@ public static class ToolsScene
         line.target = Boat("Goal", 40, 30);
         var finder = runner.AddComponent<checkObstacle>();
 
-        // J15: a pitched ferry under way, its follower and UI marker; a spiralling boat.
+        // Followers and scripted motion: a pitched ferry under way, its follower and UI marker; a spiralling boat.
         var ferry = Build.Boat("Ferry", "Untagged", new Vector3(0, 2, -10), 45);
         ferry.transform.rotation *= Quaternion.AngleAxis(-10, Vector3.right);
         ferry.GetComponent<AdvancedShipController>().input.Throttle = 0.5f;
@@ -76,7 +77,7 @@ public static class ToolsScene
         circle.distance = 0.05f;
         circle.DistanceScale = 1;
 
-        // J16, J20: a ring gizmo, a flat spawn box, a dock of two renderers.
+        // Gizmos and spawn helpers: a ring gizmo, a flat spawn box, a dock of two renderers.
         var ring = new GameObject("Ring").AddComponent<drawCircle>();
         ring.transform.position = new Vector3(0, 0, 40);
         ring.circle_scale = 5;
@@ -86,8 +87,8 @@ public static class ToolsScene
         var dock = Boat("Dock", 20, -10);
         Boat("Pier", 23, -6).transform.parent = dock.transform;
 
-        // J17, J18: templates under a generator scaled by 2; two guarded controllers, the working one
-        // woken at frame 5.
+        // Obstacle generation and post-processing: templates under a generator scaled by 2; two guarded
+        // controllers, the working one woken at frame 5.
         var generator = new GameObject("Obstacles").AddComponent<ObstacleGenerator>();
         generator.transform.localScale = Vector3.one * 2;
         generator.ObstacleCounts.Add(new ObjectCount { Go = Boat("Rock", -20, 0), Count = 3 });

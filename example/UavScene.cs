@@ -1,4 +1,4 @@
-// The UAV scene (J6-J8, J10, J11): drone areas copied by InitializeSettings, a drone piloted with the
+// The UAV scene: drone areas copied by InitializeSettings, a drone piloted with the
 // gamepad stick, a drone under a host policy, an orbit camera, timescale keys.
 using System;
 using System.Linq;
@@ -55,7 +55,7 @@ public static class UavScene
         agent.WallSpawnArea = walls;
         agent.Target = target;
 
-        // J7: a drone driven by a host policy (its Heuristic writes nothing).
+        // A drone driven by a host policy (its Heuristic writes nothing).
         var defender = Build.Thing("Defender", "Untagged", new Vector3(0, 5, -60), Vector3.one, false);
         var defenderBody = defender.AddComponent<Rigidbody>();
         var feeds = defender.AddComponent<DroneMovement>();

@@ -1,4 +1,5 @@
-// The USV scenes: USVDefense (J3, J13), ThreatSearch (J4) and Navigation (J5), as their scene files would set them up.
+// The USV scenes: USVDefense (with its bounding-box image observation), ThreatSearch and Navigation,
+// as their scene files would set them up.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Tests of the guarding scenes (J1 AssetGuarding, J2 PrireLia) and the rules they rest on.
+// Tests of the guarding scenes (AssetGuarding, PrireLia) and the rules they rest on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +25,8 @@ public class GuardingTests
 
     static GameObject Asset(bool trigger = false) => Build.Thing("Asset", "asset", Vector3.zero, new Vector3(4, 2, 4), trigger);
 
-    // A boat named B with one agent kind: D/A (J1) or PD/PA (J2); attackers can reset, PA with a trail.
+    // A boat named B with one agent kind: D/A (AssetGuarding) or PD/PA (PrireLia); attackers can reset,
+    // PA with a trail.
     static Agent Boat(string kind, GameObject asset, string name, string tag, Vector3 at, float heading, bool continuous, bool retag = false)
     {
         var boat = Build.Boat(name, tag, at, heading);

@@ -1,4 +1,4 @@
-// Tests of the Tools scene's jobs (J12, J14-J20) and the rules they rest on.
+// Tests of the Tools scene's jobs and the rules they rest on.
 using System.IO;
 using System.Linq;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Tests of the UAV scene's jobs (J6-J8, J10, J11), InitialScene (J9) and the rules they rest on.
+// Tests of the UAV scene's jobs, InitialScene's scene choice and the rules they rest on.
 using System;
 using System.Diagnostics;
 using System.IO;

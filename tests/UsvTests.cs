@@ -1,4 +1,5 @@
-// Tests of the USV scenes (J3, J4, J5, J13) and of the rules they rest on.
+// Tests of the USV scenes (defence with its bounding-box observation, threat search, navigation) and
+// of the rules they rest on.
 using System;
 using System.Linq;
 using Unity.MLAgents.Sensors;

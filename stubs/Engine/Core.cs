@@ -99,7 +99,6 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type);
             c.m_GameObject = this;
             components.Add(c);
-            c.OnAttached();
             return c;
         }
 
@@ -118,11 +117,6 @@ namespace UnityEngine
         public bool CompareTag(string tag) => m_GameObject.CompareTag(tag);
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
-
-        // Called right after the component is put on its object, before any message.
-        internal virtual void OnAttached()
-        {
-        }
     }
 
     public class Behaviour : Component

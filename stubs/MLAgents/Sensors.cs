@@ -57,11 +57,8 @@ namespace Unity.MLAgents.Sensors
     {
         ObservationSpec GetObservationSpec();
         int Write(ObservationWriter writer);
-        byte[] GetCompressedObservation();
         void Update();
         void Reset();
-        CompressionSpec GetCompressionSpec();
-        string GetName();
     }
 
     public abstract class SensorComponent : MonoBehaviour
