@@ -122,7 +122,7 @@ public class AttackerAgent : Agent
         float x = range * Mathf.Cos(angle * Mathf.Deg2Rad);
         float z = range * Mathf.Sin(angle * Mathf.Deg2Rad);
         attacker.transform.position = new Vector3(x, 0.5f, z);
-        Vector3 vectite = (new Vector3(0, 0, 0) - transform.position);
+        Vector3 vectite = (new Vector3(0, 0, 0) - attacker.transform.position);
         // Rotates the heading toward the origin by 40-80 degrees, one way for the first half of
         // the index range and the other way for the second half.
         if (i < 18)

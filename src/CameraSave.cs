@@ -43,8 +43,8 @@ public class CameraSave : MonoBehaviour
 
     private void Screenshot(Camera m_Camera, string filePath)
     {
-        // A new RenderTexture and Texture2D are made on every capture and not released here, and
-        // the camera keeps rendering into the last texture.
+        // A new RenderTexture and Texture2D are made on every capture and released at its end,
+        // when the camera goes back to rendering to the screen.
         RenderTexture rt = new RenderTexture(1024, 1024, 0, RenderTextureFormat.Default, RenderTextureReadWrite.sRGB);
         m_Camera.targetTexture = rt;
         m_Camera.Render();
@@ -58,5 +58,10 @@ public class CameraSave : MonoBehaviour
 
         byte[] bytes_jpeg = screenShot.EncodeToJPG();
         System.IO.File.WriteAllBytes(filePath, bytes_jpeg);
+
+        m_Camera.targetTexture = null;
+        RenderTexture.active = null;
+        Destroy(rt);
+        Destroy(screenShot);
     }
 }

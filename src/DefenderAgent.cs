@@ -94,7 +94,7 @@ public class DefenderAgent : Agent
         float x = range * Mathf.Cos(angle * Mathf.Deg2Rad);
         float z = range * Mathf.Sin(angle * Mathf.Deg2Rad);
         defender.transform.position = new Vector3(x, 0.5f, z);
-        Vector3 vectite = (new Vector3(0, 0, 0) - transform.position);
+        Vector3 vectite = (new Vector3(0, 0, 0) - defender.transform.position);
         // Turns the heading 40-80 degrees off the line to the origin, with the side chosen by
         // which half the index falls in.
         if (i < 18)

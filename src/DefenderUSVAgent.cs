@@ -1,6 +1,7 @@
 using NWH.DWP2.ShipController;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using Unity.Barracuda;
 using Unity.MLAgents;
 using Unity.MLAgents.Actuators;
@@ -37,12 +38,11 @@ public class DefenderUSVAgent : Agent
     {
         if (intention_option)
         {
-            // Each detected box adds five floats, so the padding below keeps the observation at 40
-            // floats only while at most eight boxes are visible; a ninth box makes the padding
-            // array size negative and throws.
+            // Each detected box adds five floats, so only the first eight boxes fit in the 40
+            // floats that the padding below fills up.
             List<UnityEngine.Perception.GroundTruth.BoundingBoxInfo> list = camera_.GetComponent<UnityEngine.Perception.GroundTruth.BoundingBoxPerceptionCamera>().Get_boundingBoxInfos();
             List<float> observation = new List<float>();
-            foreach(var info in list)
+            foreach(var info in list.Take(8))
             {
                 observation.Add(info.boundingBox.x);
                 observation.Add(info.boundingBox.y);
@@ -128,9 +128,8 @@ public class DefenderUSVAgent : Agent
         float posX = initialScale * Mathf.Cos(Angle * Mathf.Deg2Rad);
         float posZ = initialScale * Mathf.Sin(Angle * Mathf.Deg2Rad);
         defender.transform.position = new Vector3(posX, 0.5f, posZ);
-        // Built from this agent's transform rather than the defender's, so it points to the origin
-        // only while both share a position.
-        Vector3 dir = Vector3.zero - transform.position;
+        // From the defender's new position to the origin.
+        Vector3 dir = Vector3.zero - defender.transform.position;
         // Rotates the heading 40 to 80 degrees away from the origin so the boat does not start
         // aimed straight at it, and the slot half picks which side.
         if (AngleSize < 18)

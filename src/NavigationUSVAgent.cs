@@ -92,9 +92,8 @@ public class NavigationUSVAgent : Agent
         float posX = initialScale * Mathf.Cos(Angle * Mathf.Deg2Rad);
         float posZ = initialScale * Mathf.Sin(Angle * Mathf.Deg2Rad);
         navigationUSV.transform.position = new Vector3(posX, 0.5f, posZ);
-        // Uses this agent's transform, which is aligned with navigationUSV only in Initialize, so
-        // it can differ after the boat moves.
-        Vector3 dir = Vector3.zero - transform.position;
+        // From the boat's new position to the origin.
+        Vector3 dir = Vector3.zero - navigationUSV.transform.position;
         if (AngleSize < 18)
         {
             navigationUSV.transform.forward = Quaternion.AngleAxis(UnityEngine.Random.Range(-80f, -40), Vector3.up) * dir;

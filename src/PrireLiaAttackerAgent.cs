@@ -141,9 +141,8 @@ public class PrireLiaAttackerAgent : Agent
         float rand_x = initialScale * Mathf.Cos(degree * Mathf.Deg2Rad);
         float rand_z = initialScale * Mathf.Sin(degree * Mathf.Deg2Rad);
         attacker.transform.position = new Vector3(rand_x, 0.5f, rand_z);
-        // The direction uses this agent's transform rather than the attacker's new position, so it
-        // only points at the origin if the two share a position.
-        Vector3 dir_to_target = Vector3.zero - this.transform.position;
+        // The direction runs from the attacker's new position to the origin.
+        Vector3 dir_to_target = Vector3.zero - attacker.transform.position;
         // Points 0-17 turn the heading 40-80 degrees one way and points 18-35 the other way, so
         // the boat starts angled past the asset rather than straight at it.
         if (number < 18)

@@ -20,8 +20,7 @@ public class PrireLiaDefenderAgent : Agent
 
     public override void Initialize()
     {
-        // Initialize moves this agent onto the boat so later direction maths from this.transform
-        // starts at the boat's position.
+        // Initialize moves this agent onto the boat.
         controller = defender.GetComponent<AdvancedShipController>();
         this.transform.position = defender.transform.position;
     }
@@ -104,8 +103,8 @@ public class PrireLiaDefenderAgent : Agent
         float rand_x = initialScale * Mathf.Cos(degree * Mathf.Deg2Rad);
         float rand_z = initialScale * Mathf.Sin(degree * Mathf.Deg2Rad);
         defender.transform.position = new Vector3(rand_x, 0.5f, rand_z);
-        // Uses this agent's transform, not the defender's new position, for the heading direction.
-        Vector3 dir_to_target = Vector3.zero - this.transform.position;
+        // The heading direction runs from the defender's new position to the origin.
+        Vector3 dir_to_target = Vector3.zero - defender.transform.position;
         // Heading is rotated 40-80 degrees off the origin direction, with the side chosen by which
         // half of the circle was picked.
         if (number < 18)

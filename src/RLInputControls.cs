@@ -2,7 +2,7 @@ using UnityEngine.InputSystem;
 
 /// <summary>
 /// Input actions of the project: the orbit camera's mouse controls and the gamepad sticks read by
-/// the drone heuristic. Nothing reaches an action until Enable is called.
+/// the drone heuristic. Nothing reaches an action until Enable is called, or after Disable.
 /// </summary>
 public class RLInputControls
 {
@@ -16,6 +16,15 @@ public class RLInputControls
         SmoothCamera.Distance.Enable();
         Heuristic.Move.Enable();
         Heuristic.AdditionalMove.Enable();
+    }
+
+    public void Disable()
+    {
+        SmoothCamera.RotationModifier.Disable();
+        SmoothCamera.Rotation.Disable();
+        SmoothCamera.Distance.Disable();
+        Heuristic.Move.Disable();
+        Heuristic.AdditionalMove.Disable();
     }
 
     /// <summary>

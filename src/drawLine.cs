@@ -43,6 +43,14 @@ public class drawLine : MonoBehaviour
         red.color = Color.red;
     }
 
+    void OnDestroy()
+    {
+        Destroy(white);
+        Destroy(green);
+        Destroy(yellow);
+        Destroy(red);
+    }
+
     private void FixedUpdate()
     {
         if (isDraw)

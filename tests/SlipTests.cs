@@ -1,12 +1,13 @@
-// Issue 5's two slips: ring placement in degrees, and RunCircle's wrap at a full turn.
+// Ring placement in degrees, its heading from the boat, and RunCircle's wrap at a full turn.
 using System;
 using UnityEngine;
 using Xunit;
 
 public class SlipTests
 {
-    public static TheoryData<string> Placers => new TheoryData<string> { "Attacker", "Defender", "DefenderUSV", "Expert" };
+    public static TheoryData<string> Placers => new TheoryData<string> { "Attacker", "Defender", "DefenderUSV", "PrireLiaAttacker", "PrireLiaDefender", "Navigation", "Expert" };
 
+    // The agents sit on an object of their own, which stays where Initialize put it.
     [Theory, MemberData(nameof(Placers))]
     public void RingPlacementFallsOnTenDegreeSlotsAndTurnsByItsHalf(string kind)
     {
@@ -15,22 +16,38 @@ public class SlipTests
         Scenes.Setup(() =>
         {
             boat = Build.Boat("Boat", "ship", new Vector3(0, 0.5f, 60), 0);
+            var agent = new GameObject("Agent");
             switch (kind)
             {
                 case "Attacker":
-                    var attacker = boat.AddComponent<AttackerAgent>();
+                    var attacker = agent.AddComponent<AttackerAgent>();
                     attacker.attacker = boat;
                     place = attacker.initialPositionandRotation;
                     break;
                 case "Defender":
-                    var defender = boat.AddComponent<DefenderAgent>();
+                    var defender = agent.AddComponent<DefenderAgent>();
                     defender.defender = boat;
                     place = defender.initialPositionandRotation;
                     break;
                 case "DefenderUSV":
-                    var usv = boat.AddComponent<DefenderUSVAgent>();
+                    var usv = agent.AddComponent<DefenderUSVAgent>();
                     usv.defender = boat;
                     place = usv.initialPositionandRotation;
+                    break;
+                case "PrireLiaAttacker":
+                    var prireLiaAttacker = agent.AddComponent<PrireLiaAttackerAgent>();
+                    prireLiaAttacker.attacker = boat;
+                    place = prireLiaAttacker.initialPositionandRotation;
+                    break;
+                case "PrireLiaDefender":
+                    var prireLiaDefender = agent.AddComponent<PrireLiaDefenderAgent>();
+                    prireLiaDefender.defender = boat;
+                    place = prireLiaDefender.initialPositionandRotation;
+                    break;
+                case "Navigation":
+                    var navigation = agent.AddComponent<NavigationUSVAgent>();
+                    navigation.navigationUSV = boat;
+                    place = navigation.initialPositionandRotation;
                     break;
                 default:
                     place = boat.AddComponent<USVExpertController>().initialPositionandRotation;
@@ -46,11 +63,11 @@ public class SlipTests
             var slot = ((int)Math.Round(degrees / 10) + 36) % 36;
             Assert.Equal(Math.Round(degrees / 10) * 10, degrees, 2);
             Assert.Equal(60, Math.Sqrt(p.x * p.x + p.z * p.z), 2);
-            if (slot % 18 != 0)
-            {
-                var turn = Vector3.Cross(new Vector3(-p.x, 0, -p.z), boat.transform.forward).y;
-                Assert.Equal(slot < 18 ? -1 : 1, Math.Sign(turn));
-            }
+            // Turned 40-80 degrees (the expert 65-85) off the line to the asset, the side by slot half.
+            var f = boat.transform.forward;
+            var turn = Math.Atan2(-p.z * f.x + p.x * f.z, -p.x * f.x - p.z * f.z) * 180 / Math.PI;
+            Assert.InRange(Math.Abs(turn), 40, 85);
+            Assert.Equal(slot < 18 ? -1 : 1, Math.Sign(turn));
         }
     }
 

@@ -160,6 +160,8 @@ public class ToolsTests
         Assert.Empty(Directory.GetFiles("."));
         Host.Run(40);
         Assert.Equal(2, Directory.GetFiles(".").Length);
+        // After a capture the camera renders to the screen again.
+        Assert.Null(save.mCamera[0].targetTexture);
         Host.Run(60);
         Assert.Equal(2, Directory.GetFiles(".").Length);
         Assert.True(save.number < 0);

@@ -238,6 +238,16 @@ public class UsvTests
         Object.FindObjectsOfType<Labeling>(true).Single().transform.position = new Vector3(0, 0, -10);
         d.camera_.Render();
         Assert.Empty(p.Get_boundingBoxInfos());
+        // Nine boxes: the first eight fill the 40 floats.
+        for (int i = 0; i < 9; i++)
+        {
+            Build.Thing("Target" + i, "ship_danger", new Vector3(i * 2 - 8, 0, 20), new Vector3(1, 1, 0), false).AddComponent<Labeling>().labels.Add("ship_danger");
+        }
+        d.camera_.Render();
+        sensor = new VectorSensor();
+        d.CollectObservations(sensor);
+        Assert.Equal(9, p.Get_boundingBoxInfos().Count);
+        Assert.Equal(p.Get_boundingBoxInfos().Take(8).SelectMany(b => new[] { b.boundingBox.x, b.boundingBox.y, b.boundingBox.height, b.boundingBox.width, 1 }), sensor.Observations);
     }
 
     // The Tools scene's finder is untagged and never has an attacker nearest.

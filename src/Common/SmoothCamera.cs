@@ -66,8 +66,7 @@ namespace Common
 
         private void Awake()
         {
-            // The controls are created here and never disabled, so input keeps reaching these
-            // handlers for as long as the object lives.
+            // The controls are created here and disabled when the object is destroyed.
             InputControl = new RLInputControls();
             InputControl.Enable();
 
@@ -100,6 +99,11 @@ namespace Common
                 // target.
                 Distance = Mathf.Max(2, Distance);
             };
+        }
+
+        private void OnDestroy()
+        {
+            InputControl.Disable();
         }
 
         private void LateUpdate()

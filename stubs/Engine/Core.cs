@@ -22,6 +22,15 @@ namespace UnityEngine
             return copy;
         }
 
+        // Frees what the object holds: a texture's pixels.
+        public static void Destroy(Object obj)
+        {
+            if (obj is Texture texture)
+            {
+                texture.pixels = null;
+            }
+        }
+
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {
             return Host.Objects.Where(g => includeInactive || g.activeInHierarchy)

@@ -43,6 +43,11 @@ namespace UnityEngine.InputSystem
             }
         }
 
+        public void Disable()
+        {
+            InputSystem.s_Enabled.Remove(this);
+        }
+
         // A float reads the x of the stored value; a button reads 1 while pressed.
         public TValue ReadValue<TValue>() where TValue : struct
         {

@@ -52,6 +52,11 @@ namespace UnityEngine
         {
             return new RenderTexture(width, height, depthBuffer);
         }
+
+        public static void ReleaseTemporary(RenderTexture temp)
+        {
+            Destroy(temp);
+        }
     }
 
     public class Texture2D : Texture

@@ -43,7 +43,7 @@ namespace NWH.Common.PostProcessing
 
                 postLayer.antialiasingMode = PostProcessLayer.Antialiasing.FastApproximateAntialiasing;
                 postLayer.volumeTrigger = cam.gameObject.transform;
-                postLayer.volumeLayer = LayerMask.GetMask("PostProcessing");
+                postLayer.volumeLayer = LayerMask.GetMask(postProcessingLayer);
                 postLayer.Init(resources);
             }
         }

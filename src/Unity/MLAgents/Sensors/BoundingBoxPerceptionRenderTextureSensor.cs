@@ -157,11 +157,16 @@ namespace Unity.MLAgents.Sensors
         }
 
         /// <summary>
-        /// Removes the sensor's event listener
+        /// Removes the sensor's event listener and releases its textures
         /// </summary>
         public void Dispose()
         {
             m_PerceptionCamera.RenderedObjectInfosCalculated -= RenderedObjectInfosCalculated;
+            var camera = m_PerceptionCamera.GetComponent<Camera>();
+            RenderTexture.ReleaseTemporary(camera.targetTexture);
+            camera.targetTexture = null;
+            UnityEngine.Object.Destroy(m_RenderTexture);
+            UnityEngine.Object.Destroy(m_ImageTexture);
         }
     }
 }
