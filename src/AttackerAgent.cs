@@ -171,7 +171,7 @@ public class AttackerAgent : Agent
     /// </summary>
     private void IsDanger(){
         float distance = Vector3.Distance(attacker.transform.position,asset.transform.position);//攻擊船與資產的距離
-        float angle = getAgngle(asset.transform.position - attacker.transform.position, attacker.transform.forward);
+        float angle = getAngle(asset.transform.position - attacker.transform.position, attacker.transform.forward);
             if (distance > 40)
             {
                 if (angle > -25 && angle < 25)
@@ -207,7 +207,7 @@ public class AttackerAgent : Agent
     /// Angle between the two directions flattened onto the horizontal plane, from -180 to 180. It
     /// is positive when dirB lies clockwise of dirA seen from above, so forward to right gives +90.
     /// </summary>
-    private float getAgngle(Vector3 dirA,Vector3 dirB){
+    private float getAngle(Vector3 dirA,Vector3 dirB){
 		  dirA -= Vector3.Project (dirA,Vector3.up);
 		  dirB -= Vector3.Project (dirB,Vector3.up);
 		  float angle = Vector3.Angle(dirA,dirB);

@@ -213,7 +213,7 @@ public class PrireLiaAttackerAgent : Agent
     void IsDanger()
     {
         var distance = Vector3.Distance(attacker.transform.position, asset.transform.position);
-        var angle = getAgngle(asset.transform.position - attacker.transform.position, attacker.transform.forward);
+        var angle = getAngle(asset.transform.position - attacker.transform.position, attacker.transform.forward);
         if (distance > 30f)
         {
             if (angle > -25f && angle < 25f)
@@ -254,7 +254,7 @@ public class PrireLiaAttackerAgent : Agent
     /// Returns a signed yaw angle in (-180, 180]: both vectors are flattened onto the horizontal
     /// plane and the sign comes from the cross product with up.
     /// </summary>
-    float getAgngle(Vector3 dirA,Vector3 dirB)                        //Vector3.angle(,) can not calculate the (A-B angle) & (B-A angle)
+    float getAngle(Vector3 dirA,Vector3 dirB)                        //Vector3.angle(,) can not calculate the (A-B angle) & (B-A angle)
     {
         dirA -= Vector3.Project(dirA, Vector3.up);
         dirB -= Vector3.Project(dirB, Vector3.up);

@@ -98,11 +98,11 @@ public class USVEnvController : MonoBehaviour
             ResetScene();
             // Score counters are kept in UI text and parsed every step, so a Text that does not
             // hold an integer throws.
-            int currnet_defender_score = int.Parse(defender_score.text);
-            defender_score.text = (currnet_defender_score + 1).ToString();
+            int current_defender_score = int.Parse(defender_score.text);
+            defender_score.text = (current_defender_score + 1).ToString();
         }
-        int currnet_defender_time = int.Parse(defender_time.text);
-        defender_time.text = (currnet_defender_time + 1).ToString();
+        int current_defender_time = int.Parse(defender_time.text);
+        defender_time.text = (current_defender_time + 1).ToString();
 
     }
     /// <summary>
@@ -118,8 +118,8 @@ public class USVEnvController : MonoBehaviour
         }
         defenderUSVAgentGroup.EndGroupEpisode();
         ResetScene();
-        int currnet_attack_score = int.Parse(attack_score.text);
-        attack_score.text = (currnet_attack_score + 1).ToString();
+        int current_attack_score = int.Parse(attack_score.text);
+        attack_score.text = (current_attack_score + 1).ToString();
     }
 
 
@@ -127,8 +127,8 @@ public class USVEnvController : MonoBehaviour
     {
         if (gameobject.CompareTag("ship_danger"))
         {
-            int currnet_number = int.Parse(defender_num.text);
-            defender_num.text = (currnet_number + 1).ToString();
+            int current_number = int.Parse(defender_num.text);
+            defender_num.text = (current_number + 1).ToString();
         }
     }
 

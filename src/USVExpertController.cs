@@ -81,7 +81,7 @@ public class USVExpertController : MonoBehaviour
 
     public bool goToTarget(int target_index)
     {
-        float ang = getAgngle(transform.forward, targets[target_index].position - transform.position);
+        float ang = getAngle(transform.forward, targets[target_index].position - transform.position);
 
         float Throttle = Go_V;
         // Proportional steering that saturates at 20 degrees of error.
@@ -100,7 +100,7 @@ public class USVExpertController : MonoBehaviour
 
     public void avoidObstacle(Transform obstacle)
     {
-        float ang = getAgngle(transform.forward, obstacle.transform.position - transform.position);
+        float ang = getAngle(transform.forward, obstacle.transform.position - transform.position);
         float Throttle = 0;
         float Steering = 0;
         // An obstacle behind the boat needs no turn. One ahead turns away harder the nearer it is
@@ -117,7 +117,7 @@ public class USVExpertController : MonoBehaviour
         Act(Throttle,Steering);
     }
 
-    public float getAgngle(Vector3 dirA, Vector3 dirB)//A向量为第一个向量（自己的朝向），B向量为要转向的向量
+    public float getAngle(Vector3 dirA, Vector3 dirB)//A向量为第一个向量（自己的朝向），B向量为要转向的向量
     {
         // Both vectors are projected onto the water plane so pitch does not change the signed yaw
         // angle.
@@ -132,7 +132,7 @@ public class USVExpertController : MonoBehaviour
     }
 
     //转向目的位置
-    public void arriveToposiotion(Vector3 position, float movespeed = 4)
+    public void arriveToPosition(Vector3 position, float movespeed = 4)
     {
         transform.localPosition = Vector3.MoveTowards(gameObject.transform.localPosition, position, movespeed * Time.deltaTime);
     }
@@ -192,7 +192,7 @@ public class USVExpertController : MonoBehaviour
         // heading within 25° of the origin and regular otherwise. The tag and the Perception label
         // are kept the same.
         var distance = Vector3.Distance(transform.position, Vector3.zero);
-        var ang = getAgngle(Vector3.zero - transform.position, transform.forward);
+        var ang = getAngle(Vector3.zero - transform.position, transform.forward);
         if (distance > 40f)
         {
             if (ang > -25 && ang < 25f)

@@ -33,7 +33,7 @@ public class UsvTests
         Assert.True(env.asset.transform.position == Vector3.zero);
         // The attacker starts its round again at the first waypoint.
         var attacker = env.attackUSVsList[0].Agent;
-        var toWaypoint = attacker.getAgngle(attacker.transform.forward, attacker.targets[0].position - attacker.transform.position);
+        var toWaypoint = attacker.getAngle(attacker.transform.forward, attacker.targets[0].position - attacker.transform.position);
         Assert.Equal(Math.Sign(toWaypoint), Math.Sign(attacker.getController().input.Steering));
         // The defender stays on the asset: the attacker turns away until the time limit; then it rams again.
         scene.Run(419);
