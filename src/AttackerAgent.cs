@@ -117,21 +117,21 @@ public class AttackerAgent : Agent
     {
         // With both defaults at 60, the radius is always 60.
         float range = Random.Range(initialScaleMin, initialScaleMax);
-        int i = Random.Range(0, 36);
-        float angle = i * 10;
+        int slot = Random.Range(0, 36);
+        float angle = slot * 10;
         float x = range * Mathf.Cos(angle * Mathf.Deg2Rad);
         float z = range * Mathf.Sin(angle * Mathf.Deg2Rad);
         attacker.transform.position = new Vector3(x, 0.5f, z);
-        Vector3 vectite = (new Vector3(0, 0, 0) - attacker.transform.position);
+        Vector3 dir = Vector3.zero - attacker.transform.position;
         // Rotates the heading toward the origin by 40-80 degrees, one way for the first half of
         // the index range and the other way for the second half.
-        if (i < 18)
+        if (slot < 18)
         {
-            attacker.transform.forward = Quaternion.AngleAxis(Random.Range(-80f, -40f), Vector3.up) * (vectite);
+            attacker.transform.forward = Quaternion.AngleAxis(Random.Range(-80f, -40f), Vector3.up) * dir;
         }
         else
         {
-            attacker.transform.forward = Quaternion.AngleAxis(Random.Range(40f, 80f), Vector3.up) * (vectite);
+            attacker.transform.forward = Quaternion.AngleAxis(Random.Range(40f, 80f), Vector3.up) * dir;
         }
         controller.vehicleRigidbody.angularVelocity = Vector3.zero;
         controller.vehicleRigidbody.velocity = Vector3.zero;
@@ -211,7 +211,7 @@ public class AttackerAgent : Agent
 		  dirA -= Vector3.Project (dirA,Vector3.up);
 		  dirB -= Vector3.Project (dirB,Vector3.up);
 		  float angle = Vector3.Angle(dirA,dirB);
-		  float dirNum = (Vector3.Dot(Vector3.up,Vector3.Cross(dirA,dirB)) < 0) ? -1: 1;
-		  return angle * dirNum;
+		  float sign = (Vector3.Dot(Vector3.up,Vector3.Cross(dirA,dirB)) < 0) ? -1: 1;
+		  return angle * sign;
 	}
 }

@@ -89,21 +89,21 @@ public class DefenderAgent : Agent
     {
         // With both defaults at 60, the spawn radius is fixed at 60.
         float range = Random.Range(initialScaleMin, initialScaleMax);
-        int i = Random.Range(0, 36);
-        float angle = i * 10;
+        int slot = Random.Range(0, 36);
+        float angle = slot * 10;
         float x = range * Mathf.Cos(angle * Mathf.Deg2Rad);
         float z = range * Mathf.Sin(angle * Mathf.Deg2Rad);
         defender.transform.position = new Vector3(x, 0.5f, z);
-        Vector3 vectite = (new Vector3(0, 0, 0) - defender.transform.position);
+        Vector3 dir = Vector3.zero - defender.transform.position;
         // Turns the heading 40-80 degrees off the line to the origin, with the side chosen by
         // which half the index falls in.
-        if (i < 18)
+        if (slot < 18)
         {
-            defender.transform.forward = Quaternion.AngleAxis(Random.Range(-80f, -40f), Vector3.up) * (vectite);
+            defender.transform.forward = Quaternion.AngleAxis(Random.Range(-80f, -40f), Vector3.up) * dir;
         }
         else
         {
-            defender.transform.forward = Quaternion.AngleAxis(Random.Range(40f, 80f), Vector3.up) * (vectite);
+            defender.transform.forward = Quaternion.AngleAxis(Random.Range(40f, 80f), Vector3.up) * dir;
         }
         controller.vehicleRigidbody.angularVelocity = Vector3.zero;
         controller.vehicleRigidbody.velocity = Vector3.zero;

@@ -123,8 +123,8 @@ public class DefenderUSVAgent : Agent
         float initialScale = UnityEngine.Random.Range(initialScaleMin, initialScaleMax);
         // Picks one of 36 slots; Angle runs from 0 to 350 degrees and is turned into radians for
         // Mathf.Cos and Mathf.Sin.
-        int AngleSize = UnityEngine.Random.Range(0, 36);
-        float Angle = AngleSize * 10f;
+        int slot = UnityEngine.Random.Range(0, 36);
+        float Angle = slot * 10f;
         float posX = initialScale * Mathf.Cos(Angle * Mathf.Deg2Rad);
         float posZ = initialScale * Mathf.Sin(Angle * Mathf.Deg2Rad);
         defender.transform.position = new Vector3(posX, 0.5f, posZ);
@@ -132,7 +132,7 @@ public class DefenderUSVAgent : Agent
         Vector3 dir = Vector3.zero - defender.transform.position;
         // Rotates the heading 40 to 80 degrees away from the origin so the boat does not start
         // aimed straight at it, and the slot half picks which side.
-        if (AngleSize < 18)
+        if (slot < 18)
         {
             defender.transform.forward = Quaternion.AngleAxis(UnityEngine.Random.Range(-80f, -40), Vector3.up) * dir;
         }

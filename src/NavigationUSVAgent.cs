@@ -87,14 +87,14 @@ public class NavigationUSVAgent : Agent
     {
         float initialScale = UnityEngine.Random.Range(initialScaleMin, initialScaleMax);
         // The slot becomes 0 to 350 degrees, turned into radians for Mathf.Cos and Mathf.Sin.
-        int AngleSize = UnityEngine.Random.Range(0, 36);
-        float Angle = AngleSize * 10f;
+        int slot = UnityEngine.Random.Range(0, 36);
+        float Angle = slot * 10f;
         float posX = initialScale * Mathf.Cos(Angle * Mathf.Deg2Rad);
         float posZ = initialScale * Mathf.Sin(Angle * Mathf.Deg2Rad);
         navigationUSV.transform.position = new Vector3(posX, 0.5f, posZ);
         // From the boat's new position to the origin.
         Vector3 dir = Vector3.zero - navigationUSV.transform.position;
-        if (AngleSize < 18)
+        if (slot < 18)
         {
             navigationUSV.transform.forward = Quaternion.AngleAxis(UnityEngine.Random.Range(-80f, -40), Vector3.up) * dir;
         }

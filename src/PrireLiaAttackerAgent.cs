@@ -136,8 +136,8 @@ public class PrireLiaAttackerAgent : Agent
         float initialScale = UnityEngine.Random.Range(initialScaleMin, initialScaleMax);
         // Picks one of 36 points, 10 degrees apart, on a circle of radius initialScale around the
         // origin; with min and max both 60 the radius is fixed.
-        int number = UnityEngine.Random.Range(0, 36);
-        float degree = number * 10f;
+        int slot = UnityEngine.Random.Range(0, 36);
+        float degree = slot * 10f;
         float rand_x = initialScale * Mathf.Cos(degree * Mathf.Deg2Rad);
         float rand_z = initialScale * Mathf.Sin(degree * Mathf.Deg2Rad);
         attacker.transform.position = new Vector3(rand_x, 0.5f, rand_z);
@@ -145,7 +145,7 @@ public class PrireLiaAttackerAgent : Agent
         Vector3 dir_to_target = Vector3.zero - attacker.transform.position;
         // Points 0-17 turn the heading 40-80 degrees one way and points 18-35 the other way, so
         // the boat starts angled past the asset rather than straight at it.
-        if (number < 18)
+        if (slot < 18)
             attacker.transform.forward = Quaternion.AngleAxis(UnityEngine.Random.Range(-80f, -40f), Vector3.up) * dir_to_target;
         else
             attacker.transform.forward = Quaternion.AngleAxis(UnityEngine.Random.Range(40f, 80f), Vector3.up) * dir_to_target;

@@ -98,8 +98,8 @@ public class PrireLiaDefenderAgent : Agent
         float initialScale = UnityEngine.Random.Range(initialScaleMin, initialScaleMax);
         // Spawn point is one of 36 positions, 10 degrees apart, on a circle of radius initialScale
         // around the origin.
-        int number = UnityEngine.Random.Range(0, 36);
-        float degree = number * 10f;
+        int slot = UnityEngine.Random.Range(0, 36);
+        float degree = slot * 10f;
         float rand_x = initialScale * Mathf.Cos(degree * Mathf.Deg2Rad);
         float rand_z = initialScale * Mathf.Sin(degree * Mathf.Deg2Rad);
         defender.transform.position = new Vector3(rand_x, 0.5f, rand_z);
@@ -107,7 +107,7 @@ public class PrireLiaDefenderAgent : Agent
         Vector3 dir_to_target = Vector3.zero - defender.transform.position;
         // Heading is rotated 40-80 degrees off the origin direction, with the side chosen by which
         // half of the circle was picked.
-        if (number < 18)
+        if (slot < 18)
             defender.transform.forward = Quaternion.AngleAxis(UnityEngine.Random.Range(-80f, -40f), Vector3.up) * dir_to_target;
         else
             defender.transform.forward = Quaternion.AngleAxis(UnityEngine.Random.Range(40f, 80f), Vector3.up) * dir_to_target;

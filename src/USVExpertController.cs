@@ -156,15 +156,15 @@ public class USVExpertController : MonoBehaviour
     public void initialPositionandRotation()
     {
         float initialScale = UnityEngine.Random.Range(initialScaleMin, initialScaleMax);
-        int AngleSize = UnityEngine.Random.Range(0, 36);
-        float Angle = AngleSize * 10f;
+        int slot = UnityEngine.Random.Range(0, 36);
+        float Angle = slot * 10f;
         float posX = initialScale * Mathf.Cos(Angle * Mathf.Deg2Rad);
         float posZ = initialScale * Mathf.Sin(Angle * Mathf.Deg2Rad);
         transform.position = new Vector3(posX, 0.5f, posZ);
         
         Vector3 dir = Vector3.zero - transform.position;
         // Turned 65 to 85 degrees off the heading toward the origin, which is almost tangential.
-        if (AngleSize < 18)
+        if (slot < 18)
         {
             transform.forward = Quaternion.AngleAxis(UnityEngine.Random.Range(-85f, -65), Vector3.up) * dir;  
         }
