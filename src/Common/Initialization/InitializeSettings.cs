@@ -79,55 +79,55 @@ namespace Common.Initialization
         /// </summary>
         private List<Vector3> GetCopyCenters(Bounds bounds)
         {
-            List<Vector3> c = new List<Vector3>();
+            List<Vector3> centers = new List<Vector3>();
             if (NAgents > 1)
             {
-                Vector3 _bounds = Vector3.zero;
+                Vector3 areaSize = Vector3.zero;
                 // With AutoBounds off, only CopyGap spaces the copies, so it must exceed the area
                 // size to avoid overlap.
                 if (AutoBounds)
                 {
-                    _bounds = bounds.size;
+                    areaSize = bounds.size;
                 }
 
-                Vector3 b = _bounds + CopyGap;
+                Vector3 step = areaSize + CopyGap;
                     
-                int layer = 1;
-                int ci = 0;
-                int[] p = {0, 1};
-                int[] o = {1, -1, -1, 1};
+                int ring = 1;
+                int side = 0;
+                int[] cell = {0, 1};
+                int[] direction = {1, -1, -1, 1};
 
                 for (int i = 0; i < NAgents - 1; i++)
                 {
-                    c.Add(new Vector3(p[0] * b.x + bounds.center.x, bounds.center.y, p[1] * b.z + bounds.center.z));
+                    centers.Add(new Vector3(cell[0] * step.x + bounds.center.x, bounds.center.y, cell[1] * step.z + bounds.center.z));
  
-                    // ci picks the moving axis and o the direction. The axis turns when it reaches
-                    // the ring edge, and after the fourth side the next ring starts.
-                    if (Math.Abs(p[ci % 2]) == layer && ci == 3)
+                    // side picks the moving axis and direction the sign. The axis turns when it
+                    // reaches the ring edge, and after the fourth side the next ring starts.
+                    if (Math.Abs(cell[side % 2]) == ring && side == 3)
                     {
-                        ci = 0;
-                        layer++;
-                        p = new [] {-layer + 1, layer};
+                        side = 0;
+                        ring++;
+                        cell = new [] {-ring + 1, ring};
                     }
                     else
                     {
-                        if (Math.Abs(p[ci % 2]) == layer)
+                        if (Math.Abs(cell[side % 2]) == ring)
                         {
-                            ci = (ci + 1) % 4;
+                            side = (side + 1) % 4;
                         }
-                        p[ci % 2] += o[ci];
+                        cell[side % 2] += direction[side];
                     }
                 }
             }
 
-            return c;
+            return centers;
         }
         
         private void CopyTrainingArea()
         {
             if (TrainingArea != null)
             {
-                TrainingArea.layer = LayerMask.NameToLayer($"TrainingArea0");
+                TrainingArea.layer = LayerMask.NameToLayer("TrainingArea0");
             }
             
             // A positive env_copys from the trainer overrides the Inspector value. The result is
