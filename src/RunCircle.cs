@@ -13,9 +13,9 @@ public class RunCircle : MonoBehaviour
     public float DistanceScale;
 
     //PrivateVariable
-    private float initialAngle = 0f;
+    private float currentAngle = 0f;
     private float currentDistance = 0f;
-    private bool isFarAway = true;
+    private bool isMovingOut = true;
 
 
     private void FixedUpdate()
@@ -24,31 +24,31 @@ public class RunCircle : MonoBehaviour
         {
             
 
-            if (isFarAway)
+            if (isMovingOut)
             {
                 // angle is added in radians per physics step and wraps at a full turn.
-                initialAngle = (initialAngle + angle) % (2 * Mathf.PI);
-                var posX = currentDistance * Mathf.Cos(initialAngle);
-                var posZ = currentDistance * Mathf.Sin(initialAngle);
+                currentAngle = (currentAngle + angle) % (2 * Mathf.PI);
+                var posX = currentDistance * Mathf.Cos(currentAngle);
+                var posZ = currentDistance * Mathf.Sin(currentAngle);
                 transform.position = new Vector3(posX, 0, posZ);
                 currentDistance += distance;
 
                 if (currentDistance > DistanceScale)
                 {
-                    isFarAway = false;
+                    isMovingOut = false;
                 }
             }
             else
             {
-                initialAngle = (initialAngle + angle) % (2 * Mathf.PI);
-                var posX = currentDistance * Mathf.Cos(initialAngle);
-                var posZ = currentDistance * Mathf.Sin(initialAngle);
+                currentAngle = (currentAngle + angle) % (2 * Mathf.PI);
+                var posX = currentDistance * Mathf.Cos(currentAngle);
+                var posZ = currentDistance * Mathf.Sin(currentAngle);
                 transform.position = new Vector3(posX, 0, posZ);
                 currentDistance -= distance;
 
                 if (currentDistance <= 0)
                 {
-                    isFarAway = true;
+                    isMovingOut = true;
                 }
 
             }
@@ -57,8 +57,8 @@ public class RunCircle : MonoBehaviour
 
     public void reset()
     {
-        initialAngle = 0f;
+        currentAngle = 0f;
         currentDistance = 0f;
-        isFarAway = true;
+        isMovingOut = true;
     }
 }

@@ -15,9 +15,9 @@ public class RunLine : MonoBehaviour
         if (isRun)
         {
             var target_dir = target.transform.position - this.transform.position;
-            float get_x = distance * target_dir.x / Mathf.Sqrt(target_dir.x * target_dir.x + target_dir.z * target_dir.z);
-            float get_z = distance * target_dir.z / Mathf.Sqrt(target_dir.x * target_dir.x + target_dir.z * target_dir.z);
-            this.transform.position = new Vector3(get_x, 0f, get_z) + this.transform.position;
+            float step_x = distance * target_dir.x / Mathf.Sqrt(target_dir.x * target_dir.x + target_dir.z * target_dir.z);
+            float step_z = distance * target_dir.z / Mathf.Sqrt(target_dir.x * target_dir.x + target_dir.z * target_dir.z);
+            this.transform.position = new Vector3(step_x, 0f, step_z) + this.transform.position;
         }
     }
 }

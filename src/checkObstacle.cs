@@ -58,16 +58,16 @@ public class checkObstacle : MonoBehaviour
 
         if(gameObjects.Count != 0)
         {
-            List<float> gameObjectsD = new List<float>();
+            List<float> distances = new List<float>();
 
             for (int i = 0; i < gameObjects.Count; i++)
             {
-                gameObjectsD.Add(Vector3.Distance(this.transform.position, gameObjects[i].transform.position));
+                distances.Add(Vector3.Distance(this.transform.position, gameObjects[i].transform.position));
             }
 
             // When two objects tie on distance, IndexOf returns the first one found.
-            int minGameObjectsDIndex = gameObjectsD.IndexOf(Mathf.Min(gameObjectsD.ToArray()));
-            closestObj = gameObjects[minGameObjectsDIndex].gameObject;
+            int minIndex = distances.IndexOf(Mathf.Min(distances.ToArray()));
+            closestObj = gameObjects[minIndex];
         }
     }
 }

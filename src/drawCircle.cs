@@ -12,27 +12,27 @@ public class drawCircle : MonoBehaviour
             DrawCircle(this.transform,circle_scale,0.1f,color);
     }
 
-    private void DrawCircle(Transform m_Transform, float m_Radius, float m_Theta, Color m_Color)
+    private void DrawCircle(Transform circleTransform, float radius, float step, Color lineColor)
     {
         // A step of zero or below would never advance theta and would hang the editor, so it is
         // floored.
-        if (m_Theta < 0.0001f)
+        if (step < 0.0001f)
         {
-            m_Theta = 0.0001f;
+            step = 0.0001f;
         }
 
-        Matrix4x4 m_Matrix = Gizmos.matrix;
-        Gizmos.matrix = m_Transform.localToWorldMatrix;
-        Color m_defaultColor = Gizmos.color;
-        Gizmos.color = m_Color;
+        Matrix4x4 oldMatrix = Gizmos.matrix;
+        Gizmos.matrix = circleTransform.localToWorldMatrix;
+        Color oldColor = Gizmos.color;
+        Gizmos.color = lineColor;
 
         var beginPoint = Vector3.zero;
         var firstPoint = Vector3.zero;
 
-        for (float theta = 0; theta < 2 * Mathf.PI; theta += m_Theta)
+        for (float theta = 0; theta < 2 * Mathf.PI; theta += step)
         {
-            float x = m_Radius * Mathf.Cos(theta);
-            float z = m_Radius * Mathf.Sin(theta);
+            float x = radius * Mathf.Cos(theta);
+            float z = radius * Mathf.Sin(theta);
             Vector3 endPoint = new Vector3(x, 0, z);
             // No line is drawn on the first point because no previous point exists yet; the last
             // line closes the circle back to the first point.
@@ -50,7 +50,7 @@ public class drawCircle : MonoBehaviour
         Gizmos.DrawLine(firstPoint, beginPoint);
 
         // Restores the gizmo color and matrix so other gizmos drawn after this are not affected.
-        Gizmos.color = m_defaultColor;
-        Gizmos.matrix = m_Matrix;
+        Gizmos.color = oldColor;
+        Gizmos.matrix = oldMatrix;
     }
 }

@@ -84,7 +84,7 @@ public class drawLine : MonoBehaviour
         }
 
         // The exact origin is treated as "no position" and is not recorded.
-        if (tmpPoint != new Vector3(0,0,0)) 
+        if (tmpPoint != Vector3.zero) 
         {
             points.Add(tmpPoint);
         }

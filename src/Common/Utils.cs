@@ -67,12 +67,12 @@ namespace Common
 
         public static Bounds GetBoundsByCollider(GameObject g)
         {
-            var rends = g.GetComponentsInChildren<Collider>();
-            var bounds = rends[0].bounds;
-            for (int i = 1; i < rends.Length; i++)
+            var cols = g.GetComponentsInChildren<Collider>();
+            var bounds = cols[0].bounds;
+            for (int i = 1; i < cols.Length; i++)
             {
-                bounds.Encapsulate(rends[i].bounds.min);
-                bounds.Encapsulate(rends[i].bounds.max);
+                bounds.Encapsulate(cols[i].bounds.min);
+                bounds.Encapsulate(cols[i].bounds.max);
             }
             return bounds;
         }
