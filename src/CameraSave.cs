@@ -56,8 +56,7 @@ public class CameraSave : MonoBehaviour
 
         screenShot.Apply();
 
-        byte[] bytes_jpeg = screenShot.EncodeToJPG();
-        System.IO.File.WriteAllBytes(filePath, bytes_jpeg);
+        File.WriteAllBytes(filePath, screenShot.EncodeToJPG());
 
         m_Camera.targetTexture = null;
         RenderTexture.active = null;

@@ -46,6 +46,5 @@ public class UAVDefenderAgent : Agent
     /// </summary>
     public override void Heuristic(in ActionBuffers actionsOut)
     {
-        ActionSegment<float> continuousActionsOut = actionsOut.ContinuousActions;
     }
 }

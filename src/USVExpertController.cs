@@ -139,9 +139,8 @@ public class USVExpertController : MonoBehaviour
     //手动控制
     public void controlHandler()
     {
-        var dAction =  new float[]{  Input.GetAxis("Vertical"), Input.GetAxis("Horizontal")};
-        float Throttle =  Mathf.Clamp(dAction[0], -1f, 1f);
-        float Steering =  Mathf.Clamp(dAction[1], -1f, 1f);
+        float Throttle =  Mathf.Clamp(Input.GetAxis("Vertical"), -1f, 1f);
+        float Steering =  Mathf.Clamp(Input.GetAxis("Horizontal"), -1f, 1f);
         Act(Throttle, Steering);
     }
     //前进

@@ -91,7 +91,7 @@ public class USVThreatSearchEnvController : MonoBehaviour
         {
             foreach (var item in defenderUSVsList)
             {
-                item.Agent.AddReward((float)MaxEnvironmentSteps / (float)m_ResetTimer);   //give more reward if we resete the environment early
+                item.Agent.AddReward(MaxEnvironmentSteps / m_ResetTimer);   //give more reward if we reset the environment early
 
             }
             defenderUSVAgentGroup.EndGroupEpisode();
@@ -100,8 +100,8 @@ public class USVThreatSearchEnvController : MonoBehaviour
 
 
         // The step counter lives only in the UI text, so a non-numeric text makes int.Parse throw.
-        int search_time_num = int.Parse(search_time.text);
-        search_time.text = (search_time_num + 1).ToString();
+        int current_search_time = int.Parse(search_time.text);
+        search_time.text = (current_search_time + 1).ToString();
     }
 
     public void Search(GameObject agent, GameObject threat)
@@ -111,8 +111,8 @@ public class USVThreatSearchEnvController : MonoBehaviour
         threat_num--;
 
 
-        int search_num_num = int.Parse(search_num.text);
-        search_num.text = (search_num_num + 1).ToString();
+        int current_search_num = int.Parse(search_num.text);
+        search_num.text = (current_search_num + 1).ToString();
     }
 
     //restart the scene
